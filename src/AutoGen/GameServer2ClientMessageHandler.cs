@@ -1,0 +1,752 @@
+namespace AutoGen
+{
+    using Common;
+    using Google.Protobuf;
+    using Protocol;
+    using System;
+
+    /// <summary>
+    /// Registered for messages sent by the game server to the client under this message code. The
+    /// handler classes below all follow the same pattern: OnReceive parses the payload into
+    /// m_kMessage, and run then reads that field.
+    /// </summary>
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x47d)]
+    public class GameServer2Client_NotifyEnhanceExp : IMessageHandler
+    {
+        /// <summary>
+        /// This field is overwritten on every receive, so run always sees the message that was just
+        /// parsed. It must be assigned before run is called.
+        /// </summary>
+        private MG_CG_NOTIFY_ENHANCE_ROLE_EXP m_kMessage = new MG_CG_NOTIFY_ENHANCE_ROLE_EXP();
+
+        private void run(ASession kSession)
+        {
+            // The game state decides what an enhance-experience notice changes. This handler only
+            // forwards the parsed message.
+            GameManager.Instance.m_kGameState.NotifyEnhanceExp(this.m_kMessage);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            // Only the slice of the buffer from offset to offset + count is parsed. Bytes outside
+            // that range are never read.
+            this.m_kMessage = MG_CG_NOTIFY_ENHANCE_ROLE_EXP.Parser.ParseFrom(messageBytes, offset, count);
+            // If parsing gives no message, the error is logged and run is skipped, so the game
+            // state never receives a null message.
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0xe8, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x48a)]
+    public class GameServer2Client_NotifyPaySkillItem : IMessageHandler
+    {
+        private MG_CG_NOTIFY_PAY_SKILL_ITEM m_kMessage = new MG_CG_NOTIFY_PAY_SKILL_ITEM();
+
+        private void run(ASession kSession)
+        {
+            // Shop skill item purchases are applied by the current game state, not by this
+            // handler.
+            GameManager.Instance.m_kGameState.NotifyPaySkillItem(this.m_kMessage);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_NOTIFY_PAY_SKILL_ITEM.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0xfb, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x48b)]
+    public class GameServer2Client_NotifyUpdateSkillPos : IMessageHandler
+    {
+        private MG_CG_NOTIFY_UPDATE_SKILL_POS m_kMessage = new MG_CG_NOTIFY_UPDATE_SKILL_POS();
+
+        private void run(ASession kSession)
+        {
+            // Skill slot moves are passed to the current game state unchanged.
+            GameManager.Instance.m_kGameState.NotifyUpdateSkillPos(this.m_kMessage);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_NOTIFY_UPDATE_SKILL_POS.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 270, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x48c)]
+    public class GameServer2Client_NotifySellSkill : IMessageHandler
+    {
+        private MG_CG_NOTIFY_SELL_SKILL m_kMessage = new MG_CG_NOTIFY_SELL_SKILL();
+
+        private void run(ASession kSession)
+        {
+            // Skill sales are passed to the current game state unchanged.
+            GameManager.Instance.m_kGameState.NotifySellSkill(this.m_kMessage);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_NOTIFY_SELL_SKILL.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x121, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x481)]
+    public class GameServer2Client_NotifySwitchLockShop : IMessageHandler
+    {
+        private MG_CG_NOTIFY_SWITCH_LOCK_SHOP m_kMessage = new MG_CG_NOTIFY_SWITCH_LOCK_SHOP();
+
+        private void run(ASession kSession)
+        {
+            // The shop lock toggle is handled by the current game state.
+            GameManager.Instance.m_kGameState.NotifySwitchLockShop(this.m_kMessage);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_NOTIFY_SWITCH_LOCK_SHOP.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x134, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4cf)]
+    public class GameServer2Client_RltPauseFight : IMessageHandler
+    {
+        private MG_CG_RLT_PAUSE_FIGHT m_kMessage = new MG_CG_RLT_PAUSE_FIGHT();
+
+        private void run(ASession kSession)
+        {
+            // A pause reply is forwarded as a user pause notice. The game state handles both cases
+            // the same way.
+            GameManager.Instance.m_kGameState.NotifyUserPauseFight(this.m_kMessage);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_PAUSE_FIGHT.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x170, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4ac)]
+    public class GameServer2Client_RltReconnectFight : IMessageHandler
+    {
+        private MG_CG_RLT_RECONNECT_FIGHT m_kMessage = new MG_CG_RLT_RECONNECT_FIGHT();
+
+        private void run(ASession kSession)
+        {
+            // This handler changes no state itself. Whoever listens for the reconnect event
+            // receives the parsed message as the only argument.
+            EventLib.Broadcast(GameManager_Event.GameServer2Client_RltReconnectFight, new object[] { this.m_kMessage });
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_RECONNECT_FIGHT.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x7e, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x490)]
+    public class GameServer2Client_RltMatchingFight : IMessageHandler
+    {
+        private MG_CG_RLT_MATCHING_FIGHT m_kMessage = new MG_CG_RLT_MATCHING_FIGHT();
+
+        private void run(ASession kSession)
+        {
+            // The battle ID is stored before the broadcast so that listeners can already read it
+            // from the user asset when the event fires.
+            UserManager.Instance.m_kUserAsset.m_iMatchingBattleID = this.m_kMessage.BattleID;
+            // The event carries no arguments. Listeners must read the battle ID from the user
+            // asset.
+            EventLib.Broadcast(GameManager_Event.GameServer2Client_RltMatchingFight, new object[0]);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_MATCHING_FIGHT.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x91, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    /// <summary>
+    /// This message has no payload. OnReceive never parses the bytes and calls run directly.
+    /// </summary>
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x491)]
+    public class GameServer2Client_RltCancelMatchingFight : IMessageHandler
+    {
+        private void run(ASession kSession)
+        {
+            // Zero is the value that marks "not matching". It is reset here so a cancelled match
+            // leaves no stale battle ID behind.
+            UserManager.Instance.m_kUserAsset.m_iMatchingBattleID = 0L;
+            EventLib.Broadcast(GameManager_Event.GameServer2Client_RltCancelMatchingFight, new object[0]);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.run(kSession);
+        }
+    }
+
+    /// <summary>
+    /// This reply to our own exit request has no payload. It runs the full local exit sequence.
+    /// </summary>
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x492)]
+    public class GameServer2Client_RltExitFight : IMessageHandler
+    {
+        private void run(ASession kSession)
+        {
+            // With no fight instance there is nothing to leave. The error is logged and the game
+            // state is left unchanged.
+            if (FightManager.Instance.m_kFightInstance == null)
+            {
+                LoggerLib.Error("找不到战斗实例", 0xcb, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\GameServer2ClientMessageHandler.cs", "run");
+            }
+            else
+            {
+                // The order matters. First the user asset is updated for the exit, then the fight
+                // instance records the exit, and only then does the game state end. Ending the
+                // state first could tear down the fight before the exit is recorded.
+                FightHelper.ExcuteExitFight(UserManager.Instance.m_kUserAsset, FightManager.Instance.m_kFightInstance);
+                // The client builds its own exit notice for the local role, stamped with the
+                // current timer tick. This lets the fight instance handle our own departure the
+                // same way it handles a server notice about any other player.
+                MG_CG_NOTIFY_USER_EXIT_FIGHT message = new MG_CG_NOTIFY_USER_EXIT_FIGHT
+                {
+                    RoleID = UserManager.Instance.RoleLogicID,
+                    TickTime = TimerManager.Instance.Tick
+                };
+                FightManager.Instance.m_kFightInstance.ExecuteUserExitFight(message);
+                // false is passed as the argument to EndGameState. Its meaning is defined by
+                // GameManager.
+                GameManager.Instance.EndGameState(false);
+            }
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.run(kSession);
+        }
+    }
+
+    /// <summary>
+    /// Like the exit reply, this notice has no payload. Here the user asset is updated and the game
+    /// state is ended, but no exit notice is passed to the fight instance.
+    /// </summary>
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x493)]
+    public class GameServer2Client_NotifyExitFight : IMessageHandler
+    {
+        private void run(ASession kSession)
+        {
+            // A notice that arrives with no fight instance is logged and ignored.
+            if (FightManager.Instance.m_kFightInstance == null)
+            {
+                LoggerLib.Error("找不到战斗实例", 0xde, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\GameServer2ClientMessageHandler.cs", "run");
+            }
+            else
+            {
+                FightHelper.ExcuteExitFight(UserManager.Instance.m_kUserAsset, FightManager.Instance.m_kFightInstance);
+                GameManager.Instance.EndGameState(false);
+            }
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.run(kSession);
+        }
+    }
+
+    /// <summary>
+    /// This handler is for other players leaving the fight. The parsed notice goes to the current
+    /// game state, not directly to the fight instance.
+    /// </summary>
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x495)]
+    public class GameServer2Client_NotifyUserExitFight : IMessageHandler
+    {
+        private MG_CG_NOTIFY_USER_EXIT_FIGHT m_kMessage = new MG_CG_NOTIFY_USER_EXIT_FIGHT();
+
+        private void run(ASession kSession)
+        {
+            GameManager.Instance.m_kGameState.NotifyUserExitFight(this.m_kMessage);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_NOTIFY_USER_EXIT_FIGHT.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x147, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x494)]
+    public class GameServer2Client_NotifyFightReStart : IMessageHandler
+    {
+        private MG_CG_NOTIFY_FIGHT_RE_START m_kMessage = new MG_CG_NOTIFY_FIGHT_RE_START();
+
+        private void run(ASession kSession)
+        {
+            // The state is switched to fight loading first, so the restart data reaches the new
+            // loading state. The as cast returns null if ChangeGameState gives back any other kind
+            // of state.
+            GameStateFightLoading loading = (GameManager.Instance.ChangeGameState(Protocol.GAME_STATE.FightLoading, true, false, null)) as GameStateFightLoading;
+            // When the cast gives null, the restart message is dropped without being logged.
+            if (loading != null)
+            {
+                loading.ReStart(this.m_kMessage);
+            }
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_NOTIFY_FIGHT_RE_START.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x183, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x49c)]
+    public class GameServer2Client_RltFightRecord : IMessageHandler
+    {
+        private MG_CG_RLT_FIGHT_RECORD m_kMessage = new MG_CG_RLT_FIGHT_RECORD();
+
+        private void run(ASession kSession)
+        {
+            // A protobuf message field that was never set parses as null. The fallback makes sure
+            // listeners always receive a detail object, possibly empty, together with the fight
+            // logic ID.
+            EventLib.Broadcast(UserManagerEvent.CacheFightRecord, new object[] { this.m_kMessage.FightRecordInfo.FightLogicID, this.m_kMessage.FightRecordInfo.DetailedData ?? new ST_FIGHT_RECORD_DETAILED_DATA() });
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_FIGHT_RECORD.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x196, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4a3)]
+    public class GameServer2Client_RltChangeRoleName : IMessageHandler
+    {
+        private MG_CG_RLT_CHANGE_ROLE_NAME m_kMessage = new MG_CG_RLT_CHANGE_ROLE_NAME();
+
+        private void run(ASession kSession)
+        {
+            // The new name is applied to the user asset before the guide check. This holds whether
+            // or not the first-rename guide step is already done.
+            UserHelper.ExcuteChangeRoleName(UserManager.Instance.m_kUserAsset, this.m_kMessage.RoleName);
+            // Only while the first-rename guide step is still incomplete does the client ask the
+            // server to mark it complete. The step is recorded locally only when the
+            // complete-guide reply arrives.
+            if (!GuideHelper.CheckIsCompleteGuide(UserManager.Instance.m_kUserAsset, USER_GUIDE_TYPE.UgtFirstChangename))
+            {
+                // This request goes out on the game server session and does not use the session
+                // that delivered this reply.
+                new Client2GameServer_ReqCompleteGuide_Sender { m_kMessage = { GuideType = USER_GUIDE_TYPE.UgtFirstChangename } }.Send(NetHelper.GetGameServerSession());
+            }
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_CHANGE_ROLE_NAME.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x1a9, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4a4)]
+    public class GameServer2Client_RltChangeCharacterID : IMessageHandler
+    {
+        private MG_CG_RLT_CHANGE_CHARACTER_ID m_kMessage = new MG_CG_RLT_CHANGE_CHARACTER_ID();
+
+        private void run(ASession kSession)
+        {
+            // The profile character change is applied to the user asset by UserHelper.
+            UserHelper.ExcuteChangeCharacterID(UserManager.Instance.m_kUserAsset, this.m_kMessage.CharacterID);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_CHANGE_CHARACTER_ID.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x1bc, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4a9)]
+    public class GameServer2Client_RltChangeCharacterHeadIconID : IMessageHandler
+    {
+        private MG_CG_RLT_CHANGE_CHARACTER_HEADICON_ID m_kMessage = new MG_CG_RLT_CHANGE_CHARACTER_HEADICON_ID();
+
+        private void run(ASession kSession)
+        {
+            // The head icon change is applied to the user asset by UserHelper.
+            UserHelper.ExcuteCharacterHeadIconID(UserManager.Instance.m_kUserAsset, this.m_kMessage.CharacterHeadIconID);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_CHANGE_CHARACTER_HEADICON_ID.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x1cf, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4aa)]
+    public class GameServer2Client_RltChangeCharacterFrameID : IMessageHandler
+    {
+        private MG_CG_RLT_CHANGE_CHARACTER_FRAME_ID m_kMessage = new MG_CG_RLT_CHANGE_CHARACTER_FRAME_ID();
+
+        private void run(ASession kSession)
+        {
+            // The frame change is applied to the user asset by UserHelper.
+            UserHelper.ExcuteCharacterFrameID(UserManager.Instance.m_kUserAsset, this.m_kMessage.CharacterFrameID);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_CHANGE_CHARACTER_FRAME_ID.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x1e2, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4d5)]
+    public class GameServer2Client_RltChangeShowAchieveID : IMessageHandler
+    {
+        private MG_CG_RLT_CHANGE_SHOWACHIEVE_ID m_kMessage = new MG_CG_RLT_CHANGE_SHOWACHIEVE_ID();
+
+        private void run(ASession kSession)
+        {
+            // Index selects which showcase slot receives ConfigID. For example, Index 1 with
+            // ConfigID 5 updates only slot 1.
+            UserHelper.ExcuteChangeShowAchieveID(UserManager.Instance.m_kUserAsset, this.m_kMessage.Index, this.m_kMessage.ConfigID);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_CHANGE_SHOWACHIEVE_ID.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x1f5, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4ae)]
+    public class GameServer2Client_RltCompleteGuide : IMessageHandler
+    {
+        private MG_CG_RLT_COMPLETE_GUIDE m_kMessage = new MG_CG_RLT_COMPLETE_GUIDE();
+
+        private void run(ASession kSession)
+        {
+            // This is the server confirmation of a guide step. The step is recorded on the user
+            // asset here, which is what the rename handler checks.
+            GuideHelper.ExcuteCompleteGuide(UserManager.Instance.m_kUserAsset, this.m_kMessage.GuideType);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_COMPLETE_GUIDE.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x208, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4b1)]
+    public class GameServer2Client_RltAutoLineUp : IMessageHandler
+    {
+        private MG_CG_RLT_AUTO_LINEUP m_kMessage = new MG_CG_RLT_AUTO_LINEUP();
+
+        private void run(ASession kSession)
+        {
+            FightRoleItem item;
+            // The setting is always saved to the user asset, even outside a fight.
+            SettingHelper.ExcuteAutoLineUp(UserManager.Instance.m_kUserAsset, this.m_kMessage.IsChoose);
+            // The live fight copy is updated only when all three conditions hold: the user is in a
+            // fight (a logic ID above zero), a fight instance exists, and the local role has an
+            // entry in that instance.
+            if (((UserManager.Instance.m_kUserAsset.m_iFightLogicID > 0L) && (FightManager.Instance.m_kFightInstance != null)) && FightManager.Instance.m_kFightInstance.m_kRoleItemDict.TryGetValue(UserManager.Instance.RoleLogicID, out item))
+            {
+                // Without this line the running fight would keep the old auto-lineup value until
+                // its role data is rebuilt.
+                item.m_bAutoLineUp = this.m_kMessage.IsChoose;
+            }
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_AUTO_LINEUP.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x21b, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4b2)]
+    public class GameServer2Client_RltAutoOpenReport : IMessageHandler
+    {
+        private MG_CG_RLT_AUTO_OPEN_REPORT m_kMessage = new MG_CG_RLT_AUTO_OPEN_REPORT();
+
+        private void run(ASession kSession)
+        {
+            // Saving the auto-open report setting touches only the user asset. No fight data is
+            // changed.
+            SettingHelper.ExcuteAutoOpenReport(UserManager.Instance.m_kUserAsset, this.m_kMessage.IsChoose);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_AUTO_OPEN_REPORT.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x22e, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4b6)]
+    public class GameServer2Client_RltScoreRaceRank : IMessageHandler
+    {
+        private MG_CG_RLT_SCORE_RACE_RANK m_kMessage = new MG_CG_RLT_SCORE_RACE_RANK();
+
+        private void run(ASession kSession)
+        {
+            // The role list is passed as it was parsed. An empty list still fires the event, so
+            // the UI can show an empty ranking.
+            EventLib.Broadcast(UIMainRankList_Event.RltScoreRaceRank, new object[] { this.m_kMessage.RoleInfoList });
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_SCORE_RACE_RANK.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x254, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4d2)]
+    public class GameServer2Client_RltWinningStreakRank : IMessageHandler
+    {
+        private MG_CG_RLT_WINNINGSTREAK_RANK m_kMessage = new MG_CG_RLT_WINNINGSTREAK_RANK();
+
+        private void run(ASession kSession)
+        {
+            // Win streak ranking, passed to the UI the same way as the score ranking.
+            EventLib.Broadcast(UIMainRankList_Event.RltWinningStreakRank, new object[] { this.m_kMessage.RoleInfoList });
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_WINNINGSTREAK_RANK.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x267, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4d3)]
+    public class GameServer2Client_RltWinFirstRank : IMessageHandler
+    {
+        private MG_CG_RLT_WINFIRST_RANK m_kMessage = new MG_CG_RLT_WINFIRST_RANK();
+
+        private void run(ASession kSession)
+        {
+            // First-win ranking, passed to the UI the same way as the score ranking.
+            EventLib.Broadcast(UIMainRankList_Event.RltWinFirstRank, new object[] { this.m_kMessage.RoleInfoList });
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_WINFIRST_RANK.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x27a, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4bc)]
+    public class GameServer2Client_RltUpdateSkillExp : IMessageHandler
+    {
+        private MG_CG_RLT_UPDATE_SKILL_EXP m_kMessage = new MG_CG_RLT_UPDATE_SKILL_EXP();
+
+        private void run(ASession kSession)
+        {
+            // The experience value is taken from the server and handed over as received. The
+            // helper decides how it updates the skill.
+            SkillItemsHelper.ExcuteUpdateSkillItemExp(UserManager.Instance.m_kUserAsset, this.m_kMessage.SkillLogicID, this.m_kMessage.Exp);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_UPDATE_SKILL_EXP.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x28d, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4c7)]
+    public class GameServer2Client_RltUpdateSkillLevel : IMessageHandler
+    {
+        private MG_CG_RLT_UPDATE_SKILL_LEVEL m_kMessage = new MG_CG_RLT_UPDATE_SKILL_LEVEL();
+
+        private void run(ASession kSession)
+        {
+            // Only the skill logic ID is sent. The helper works out the new level itself.
+            SkillItemsHelper.ExcuteUpdateSkillItemLevel(UserManager.Instance.m_kUserAsset, this.m_kMessage.SkillLogicID);
+        }
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_UPDATE_SKILL_LEVEL.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!", 0x2a0, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+}

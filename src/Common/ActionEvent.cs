@@ -1,0 +1,142 @@
+using System;
+
+namespace Common
+{
+    /// <summary>
+    /// Wraps a five-argument delegate so it can be raised through IEvent with an untyped argument
+    /// array.
+    /// </summary>
+    public class ActionEvent<T1, T2, T3, T4, T5> : IEvent
+    {
+        private Action<T1, T2, T3, T4, T5> action;
+
+
+        public void Dispose(object obj)
+        {
+            // Only a delegate of the exact matching signature is removed; anything else is
+            // silently ignored.
+            if (obj is Action<T1, T2, T3, T4, T5> kDispose)
+            {
+                action -= kDispose;
+            }
+        }
+
+        public void Invoke(params object[] kPara)
+        {
+            // A wrong argument count is logged and dropped rather than thrown, so the event simply
+            // does not fire.
+            if (kPara.Length != 5)
+            {
+                LoggerLib.Error("事件参数长度错误");
+                return;
+            }
+
+            // Each cast throws InvalidCastException if an argument has the wrong runtime type; a
+            // null for a value-type parameter also throws.
+            action?.Invoke((T1) kPara[0], (T2) kPara[1], (T3) kPara[2], (T4) kPara[3], (T5) kPara[4]);
+        }
+        public static ActionEvent<T1, T2, T3, T4, T5> operator +(ActionEvent<T1, T2, T3, T4, T5> a, Action<T1, T2, T3, T4, T5> b)
+        {
+            // Removing before adding keeps one subscription per handler, so adding the same
+            // handler twice still calls it once.
+            a.action -= b;
+            a.action += b;
+            return a;
+        }
+        
+        public static ActionEvent<T1, T2, T3, T4, T5> operator -(ActionEvent<T1, T2, T3, T4, T5> a, Action<T1, T2, T3, T4, T5> b)
+        {
+            // This mutates and returns the same instance; a handler that was never added is a
+            // no-op.
+            a.action -= b;
+            return a;
+        }
+
+    }
+
+
+    /// <summary>
+    /// Six-argument form; same rules as the five-argument event.
+    /// </summary>
+    public class ActionEvent<T1, T2, T3, T4, T5, T6> : IEvent
+    {
+        private Action<T1, T2, T3, T4, T5, T6> action;
+
+
+        public void Dispose(object obj)
+        {
+            if (obj is Action<T1, T2, T3, T4, T5, T6> kDispose)
+            {
+                action -= kDispose;
+            }
+        }
+
+        public void Invoke(params object[] kPara)
+        {
+            if (kPara.Length != 6)
+            {
+                LoggerLib.Error("事件参数长度错误");
+                return;
+            }
+
+            action?.Invoke((T1) kPara[0], (T2) kPara[1], (T3) kPara[2], (T4) kPara[3], (T5) kPara[4], (T6) kPara[5]);
+        }
+        public static ActionEvent<T1, T2, T3, T4, T5, T6> operator +(ActionEvent<T1, T2, T3, T4, T5, T6> a, Action<T1, T2, T3, T4, T5, T6> b)
+        {
+            a.action -= b;
+            a.action += b;
+            return a;
+        }
+        
+        public static ActionEvent<T1, T2, T3, T4, T5, T6> operator -(ActionEvent<T1, T2, T3, T4, T5, T6> a, Action<T1, T2, T3, T4, T5, T6> b)
+        {
+            a.action -= b;
+            return a;
+        }
+
+    }
+    
+    
+    
+    /// <summary>
+    /// Seven-argument form; same rules as the five-argument event.
+    /// </summary>
+    public class ActionEvent<T1, T2, T3, T4, T5, T6, T7> : IEvent
+    {
+        private Action<T1, T2, T3, T4, T5, T6, T7> action;
+
+
+        public void Dispose(object obj)
+        {
+            if (obj is Action<T1, T2, T3, T4, T5, T6, T7> kDispose)
+            {
+                action -= kDispose;
+            }
+        }
+
+        public void Invoke(params object[] kPara)
+        {
+            if (kPara.Length != 7)
+            {
+                LoggerLib.Error("事件参数长度错误");
+                return;
+            }
+
+            action?.Invoke((T1) kPara[0], (T2) kPara[1], (T3) kPara[2], (T4) kPara[3], (T5) kPara[4], (T6) kPara[5],
+                (T7)kPara[6]);
+        }
+        public static ActionEvent<T1, T2, T3, T4, T5, T6, T7> operator +(ActionEvent<T1, T2, T3, T4, T5, T6, T7> a, Action<T1, T2, T3, T4, T5, T6, T7> b)
+        {
+            a.action -= b;
+            a.action += b;
+            return a;
+        }
+        
+        public static ActionEvent<T1, T2, T3, T4, T5, T6, T7> operator -(ActionEvent<T1, T2, T3, T4, T5, T6, T7> a, Action<T1, T2, T3, T4, T5, T6, T7> b)
+        {
+            a.action -= b;
+            return a;
+        }
+
+    }
+}
