@@ -1,6 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
-using UnityEngine.SceneManagement;
 using Common;
 using Protocol;
 using UnityEngine.Events;
@@ -71,7 +69,7 @@ public class GameStateFight : GameStateBase
 
                 //发送请求重连战斗
                 AutoGen.Client2GameServer_ReqReconnectFight_Sender kSender = new AutoGen.Client2GameServer_ReqReconnectFight_Sender();
-                kSender.Send(NetHelper.GetGameServerSession);
+                kSender.Send(NetHelper.GetGameServerSession());
                 return;
             }
 

@@ -1,5 +1,3 @@
-using DG.Tweening;
-using UnityEngine.SceneManagement;
 using Common;
 using Protocol;
 using UnityEngine.Events;

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Xml;
+using Protocol;
 
 /// <summary>
 /// Owns the login-gateway and game-gateway connections, the heartbeat timer and reconnection for

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DG.Tweening;
-using FairyGUI;
 using Google.Protobuf.Collections;
 using Protocol;
 using UnityEngine;

@@ -352,7 +352,7 @@ namespace AutoGen
             // The state is switched to fight loading first, so the restart data reaches the new
             // loading state. The as cast returns null if ChangeGameState gives back any other kind
             // of state.
-            GameStateFightLoading loading = (GameManager.Instance.ChangeGameState(Protocol.GAME_STATE.FightLoading, true, false, null)) as GameStateFightLoading;
+            GameStateFightLoading loading = (GameManager.Instance.ChangeGameState(Protocol.GAME_STATE.FightLoading, true)) as GameStateFightLoading;
             // When the cast gives null, the restart message is dropped without being logged.
             if (loading != null)
             {
@@ -742,6 +742,452 @@ namespace AutoGen
             if (this.m_kMessage == null)
             {
                 LoggerLib.Error("Logic Error!", 0x2a0, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x475)]
+    public class GameServer2Client_NotifyGameServerError : IMessageHandler
+    {
+        private MG_CG_NOTIFY_GAME_SERVER_ERROR m_kMessage = new MG_CG_NOTIFY_GAME_SERVER_ERROR();
+
+        private void run(ASession kSession)
+        {
+            LogTipsManager.Instance.AddTipsContent(this.m_kMessage.Error);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_NOTIFY_GAME_SERVER_ERROR.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0xa)]
+    public class GameServer2Client_RltLogin : IMessageHandler
+    {
+        private MG_CG_RLT_LOGIN m_kMessage = new MG_CG_RLT_LOGIN();
+
+        private void run(ASession kSession)
+        {
+            NetManager.Instance.m_iGameSessionID = this.m_kMessage.SessionID;
+            LogTipsManager.Instance.AddTipsContent(CLIENT_TIP.LoginSuccess);
+            EventLib.Broadcast(GameManager_Event.GameServer2Client_RltLogin, new object[] { this.m_kMessage });
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_LOGIN.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x46c)]
+    public class GameServer2Client_RltHeartBeat : IMessageHandler
+    {
+        private MG_CG_RLT_HEART_BEAT m_kMessage = new MG_CG_RLT_HEART_BEAT();
+
+        private void run(ASession kSession)
+        {
+            UserManager.Instance.m_kUserAsset.m_iLastHeartRltBeatTime = TimerManager.Instance.Tick;
+            NetManager.Instance.NetWorkDelay = TimerManager.Instance.Tick;
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_HEART_BEAT.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x473)]
+    public class GameServer2Client_RltCreatorRole : IMessageHandler
+    {
+        private MG_CG_RLT_CREATOR_ROLE m_kMessage = new MG_CG_RLT_CREATOR_ROLE();
+
+        private void run(ASession kSession)
+        {
+            UserManager.Instance.m_kUserAsset.m_iRoleID = this.m_kMessage.RoleID;
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_CREATOR_ROLE.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4b4)]
+    public class GameServer2Client_RltReConnect : IMessageHandler
+    {
+        private MG_CG_RLT_RECONNECT m_kMessage = new MG_CG_RLT_RECONNECT();
+
+        private void run(ASession kSession)
+        {
+            NetManager.Instance.m_iGameSessionID = this.m_kMessage.SessionID;
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_RECONNECT.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x474)]
+    public class GameServer2Client_NotifyRoleAsset : IMessageHandler
+    {
+        private MG_CG_NOTIFY_ROLE_ASSET m_kMessage = new MG_CG_NOTIFY_ROLE_ASSET();
+
+        private void run(ASession kSession)
+        {
+            UserHelper.ExcuteRoleAsset(UserManager.Instance.m_kUserAsset, this.m_kMessage.RoleInfo);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_NOTIFY_ROLE_ASSET.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x482)]
+    public class GameServer2Client_NotifyFightStart : IMessageHandler
+    {
+        private MG_CG_NOTIFY_FIGHT_START m_kMessage = new MG_CG_NOTIFY_FIGHT_START();
+
+        private void run(ASession kSession)
+        {
+            FightManager.Instance.Start(this.m_kMessage.FightData);
+            GameManager.Instance.ChangeGameState(GAME_STATE.FightLoading);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_NOTIFY_FIGHT_START.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x484)]
+    public class GameServer2Client_NotifyEnterNextFightState : IMessageHandler
+    {
+        private MG_CG_NOTIFY_NEXT_FIGHT_STATE m_kMessage = new MG_CG_NOTIFY_NEXT_FIGHT_STATE();
+
+        private void run(ASession kSession)
+        {
+            GameManager.Instance.m_kGameState.NotifyEnterNextFightState(this.m_kMessage);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_NOTIFY_NEXT_FIGHT_STATE.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x489)]
+    public class GameServer2Client_NotifyUpdateShopList : IMessageHandler
+    {
+        private MG_CG_NOTIFY_UPDATE_SHOP_LIST m_kMessage = new MG_CG_NOTIFY_UPDATE_SHOP_LIST();
+
+        private void run(ASession kSession)
+        {
+            GameManager.Instance.m_kGameState.NotifyUpdateShopList(this.m_kMessage);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_NOTIFY_UPDATE_SHOP_LIST.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4c1)]
+    public class GameServer2Client_RltChangeAutoResolveLotterySkill : IMessageHandler
+    {
+        private MG_CG_RLT_CHANGE_AUTO_RESOLVE_LOTTERY_SKILL m_kMessage = new MG_CG_RLT_CHANGE_AUTO_RESOLVE_LOTTERY_SKILL();
+
+        private void run(ASession kSession)
+        {
+            UserManager.Instance.m_kUserAsset.m_kRoleDetailedData.UserSetting.IsAutoResolveLotterySkill = this.m_kMessage.IsChoose;
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_CHANGE_AUTO_RESOLVE_LOTTERY_SKILL.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4bd)]
+    public class GameServer2Client_RltUpdateSKillStage : IMessageHandler
+    {
+        private MG_CG_RLT_UPDATE_SKILL_STAGE m_kMessage = new MG_CG_RLT_UPDATE_SKILL_STAGE();
+
+        private void run(ASession kSession)
+        {
+            SkillItemsHelper.ExcuteUpdateSkillItemStage(UserManager.Instance.m_kUserAsset, this.m_kMessage.SkillLogicID);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_UPDATE_SKILL_STAGE.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4be)]
+    public class GameServer2Client_RltDecomposeSkill : IMessageHandler
+    {
+        private MG_CG_RLT_DECOMPOSE_SKILL m_kMessage = new MG_CG_RLT_DECOMPOSE_SKILL();
+
+        private void run(ASession kSession)
+        {
+            SkillItemsHelper.ExcuteDecomposeSkillItem(UserManager.Instance.m_kUserAsset, this.m_kMessage.SkillLogicID, this.m_kMessage.Count);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_DECOMPOSE_SKILL.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4c9)]
+    public class GameServer2Client_RltResolveSkill : IMessageHandler
+    {
+        private MG_CG_RLT_RESOLVE_SKILL m_kMessage = new MG_CG_RLT_RESOLVE_SKILL();
+
+        private void run(ASession kSession)
+        {
+            SkillItemsHelper.ExcuteResolveSkillItem(UserManager.Instance.m_kUserAsset, this.m_kMessage.SkillLogicIDList);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_RESOLVE_SKILL.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4d7)]
+    public class GameServer2Client_RltLockSkill : IMessageHandler
+    {
+        private MG_CG_RLT_LOCK_SKILL m_kMessage = new MG_CG_RLT_LOCK_SKILL();
+
+        private void run(ASession kSession)
+        {
+            SkillItemsHelper.ExcuteLockSkillItem(UserManager.Instance.m_kUserAsset, this.m_kMessage.SkillLogicID, this.m_kMessage.IsLock);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_LOCK_SKILL.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4bf)]
+    public class GameServer2Client_RltLotteryDrawSkill : IMessageHandler
+    {
+        private MG_CG_RLT_LOTTERY_DRAW_SKILL m_kMessage = new MG_CG_RLT_LOTTERY_DRAW_SKILL();
+
+        private void run(ASession kSession)
+        {
+            // The draws run on the role's seeded random, so they match the server's.
+            if (!LotterySkillPool.CheckLotteyDraw(UserManager.Instance.m_kUserAsset, this.m_kMessage.PoolID, this.m_kMessage.Count, this.m_kMessage.DiscountCount))
+                return;
+            for (int i = 0; i < this.m_kMessage.Count; i++)
+            {
+                LotterySkillPool.ExcuteLotteyDraw(UserManager.Instance.m_kUserAsset, this.m_kMessage.PoolID, this.m_kMessage.Count);
+            }
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_LOTTERY_DRAW_SKILL.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4c4)]
+    public class GameServer2Client_RltBuyGold : IMessageHandler
+    {
+        private MG_CG_RLT_BUY_GOLD m_kMessage = new MG_CG_RLT_BUY_GOLD();
+
+        private void run(ASession kSession)
+        {
+            AssetItemsHelper.ExcuteReduceAssetItem(UserManager.Instance.m_kUserAsset, this.m_kMessage.CostConfigID, this.m_kMessage.CostCount);
+            AssetItemsHelper.ExcuteAddAssetItemCount(UserManager.Instance.m_kUserAsset, this.m_kMessage.ConfigID, this.m_kMessage.Count);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_BUY_GOLD.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4c5)]
+    public class GameServer2Client_RltBuyDiamond : IMessageHandler
+    {
+        private MG_CG_RLT_BUY_DIAMOND m_kMessage = new MG_CG_RLT_BUY_DIAMOND();
+
+        private void run(ASession kSession)
+        {
+            AssetItemsHelper.ExcuteAddAssetItemCount(UserManager.Instance.m_kUserAsset, this.m_kMessage.ConfigID, this.m_kMessage.Count);
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_BUY_DIAMOND.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!");
+            }
+            else
+            {
+                this.run(kSession);
+            }
+        }
+    }
+
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4cb)]
+    public class GameServer2Client_RltAcceptAchieveReward : IMessageHandler
+    {
+        private MG_CG_RLT_ACCEPT_ACHIEVE_REWARD m_kMessage = new MG_CG_RLT_ACCEPT_ACHIEVE_REWARD();
+
+        private void run(ASession kSession)
+        {
+            foreach (ST_ASSET_ITEM kReward in this.m_kMessage.RewardList)
+            {
+                AssetItemsHelper.ExcuteAddAssetItemCount(UserManager.Instance.m_kUserAsset, kReward.ConfigID, kReward.Count);
+            }
+        }
+
+        public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
+        {
+            this.m_kMessage = MG_CG_RLT_ACCEPT_ACHIEVE_REWARD.Parser.ParseFrom(messageBytes, offset, count);
+            if (this.m_kMessage == null)
+            {
+                LoggerLib.Error("Logic Error!");
             }
             else
             {

@@ -139,4 +139,103 @@ namespace Common
         }
 
     }
+
+    /// <summary>
+    /// No-argument form; same rules as the five-argument event.
+    /// </summary>
+    public class ActionEvent : IEvent
+    {
+        private Action action;
+
+        public void Dispose(object obj)
+        {
+            if (obj is Action kDispose)
+            {
+                action -= kDispose;
+            }
+        }
+
+        public void Invoke(params object[] kPara)
+        {
+            if (kPara.Length != 0)
+            {
+                LoggerLib.Error("事件参数长度错误");
+                return;
+            }
+
+            action?.Invoke();
+        }
+        public static ActionEvent operator +(ActionEvent a, Action b)
+        {
+            a.action -= b;
+            a.action += b;
+            return a;
+        }
+    }
+
+    /// <summary>
+    /// One-argument form; same rules as the five-argument event.
+    /// </summary>
+    public class ActionEvent<T1> : IEvent
+    {
+        private Action<T1> action;
+
+        public void Dispose(object obj)
+        {
+            if (obj is Action<T1> kDispose)
+            {
+                action -= kDispose;
+            }
+        }
+
+        public void Invoke(params object[] kPara)
+        {
+            if (kPara.Length != 1)
+            {
+                LoggerLib.Error("事件参数长度错误");
+                return;
+            }
+
+            action?.Invoke((T1) kPara[0]);
+        }
+        public static ActionEvent<T1> operator +(ActionEvent<T1> a, Action<T1> b)
+        {
+            a.action -= b;
+            a.action += b;
+            return a;
+        }
+    }
+
+    /// <summary>
+    /// Two-argument form; same rules as the five-argument event.
+    /// </summary>
+    public class ActionEvent<T1, T2> : IEvent
+    {
+        private Action<T1, T2> action;
+
+        public void Dispose(object obj)
+        {
+            if (obj is Action<T1, T2> kDispose)
+            {
+                action -= kDispose;
+            }
+        }
+
+        public void Invoke(params object[] kPara)
+        {
+            if (kPara.Length != 2)
+            {
+                LoggerLib.Error("事件参数长度错误");
+                return;
+            }
+
+            action?.Invoke((T1) kPara[0], (T2) kPara[1]);
+        }
+        public static ActionEvent<T1, T2> operator +(ActionEvent<T1, T2> a, Action<T1, T2> b)
+        {
+            a.action -= b;
+            a.action += b;
+            return a;
+        }
+    }
 }

@@ -1,0 +1,52 @@
+using System;
+using System.Net;
+using System.Threading.Tasks;
+
+namespace Common
+{
+    /// <summary>
+    /// A transport: it accepts channels when built with an end point, and connects channels.
+    /// </summary>
+    public abstract class AService
+    {
+        public virtual Task<AChannel> AcceptChannel()
+        {
+            throw new NotSupportedException();
+        }
+
+        public virtual Task<AChannel> ConnectChannel(IPEndPoint ipEndPoint)
+        {
+            throw new NotSupportedException();
+        }
+
+        public virtual void Remove(long id)
+        {
+        }
+
+        public virtual void Update()
+        {
+        }
+
+        public virtual void Dispose()
+        {
+        }
+    }
+
+    public class TService : AService
+    {
+        public TService() { throw new NotImplementedException("network library issue"); }
+        public TService(IPEndPoint ipEndPoint, Func<string, bool> kCanConnectFunc) { throw new NotImplementedException("network library issue"); }
+    }
+
+    public class WService : AService
+    {
+        public WService() { throw new NotImplementedException("network library issue"); }
+        public WService(IPEndPoint ipEndPoint, Func<string, bool> kCanConnectFunc) { throw new NotImplementedException("network library issue"); }
+    }
+
+    public class HService : AService
+    {
+        public HService() { throw new NotImplementedException("network library issue"); }
+        public HService(IPEndPoint ipEndPoint, Func<string, bool> kCanConnectFunc) { throw new NotImplementedException("network library issue"); }
+    }
+}

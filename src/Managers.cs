@@ -1,0 +1,36 @@
+using System;
+
+public class AchievementManager
+{
+    private static AchievementManager m_kInstance;
+    public static AchievementManager Instance
+    {
+        get { return m_kInstance ?? (m_kInstance = new AchievementManager()); }
+    }
+
+    public void Update(float dt) => throw new NotImplementedException("fight issue");
+    public void CheckGatherNew(Action kCallBack) => throw new NotImplementedException("fight issue");
+}
+
+public class AudioManager
+{
+    private static AudioManager m_kInstance;
+    public static AudioManager Instance
+    {
+        get { return m_kInstance ?? (m_kInstance = new AudioManager()); }
+    }
+
+    public void Update(float dt) => throw new NotImplementedException("start-up issue");
+    public void PlayAudioEffect(string kName, int iLoop) => throw new NotImplementedException("main screen issue");
+}
+
+public class EffectManager
+{
+    private static EffectManager m_kInstance;
+    public static EffectManager Instance
+    {
+        get { return m_kInstance ?? (m_kInstance = new EffectManager()); }
+    }
+
+    public void Update(float dt) => throw new NotImplementedException("start-up issue");
+}

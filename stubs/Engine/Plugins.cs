@@ -1,0 +1,78 @@
+// Stand-ins for the engine's plug-ins: the video player, the Spine runtime (placeholder skeletons),
+// the ILRuntime script host and the analytics SDK, which here only log what they are asked.
+using System;
+using UnityEngine;
+
+namespace UnityEngine.Video
+{
+    public class VideoPlayer : Behaviour { }
+}
+
+namespace Spine
+{
+    public class TrackEntry { }
+}
+
+namespace Spine.Unity
+{
+    /// <summary>A blank skeleton placeholder: no art is shipped.</summary>
+    public class SkeletonDataAsset : UnityEngine.Object { }
+
+    public class SkeletonGraphic : Behaviour
+    {
+        public SkeletonDataAsset skeletonDataAsset;
+        public string initialSkinName;
+        public void Initialize(bool overwrite) { }
+    }
+}
+
+namespace ILRuntime.Runtime.Intepreter
+{
+    public class ILTypeInstance { }
+}
+
+namespace ILRuntime.Runtime.Enviorment
+{
+    public class DelegateManager
+    {
+        public void RegisterMethodDelegate<T1>() { }
+        public void RegisterMethodDelegate<T1, T2>() { }
+        public void RegisterFunctionDelegate<TResult>() { }
+        public void RegisterFunctionDelegate<T1, TResult>() { }
+        public void RegisterFunctionDelegate<T1, T2, TResult>() { }
+    }
+
+    public class AppDomain
+    {
+        public DelegateManager DelegateManager { get; } = new DelegateManager();
+    }
+}
+
+/// <summary>The script host's component: here the scripts run directly, so it only holds the domain.</summary>
+public class App : MonoBehaviour
+{
+    public static App Instance { get; } = new App();
+    public ILRuntime.Runtime.Enviorment.AppDomain appdomain = new ILRuntime.Runtime.Enviorment.AppDomain();
+}
+
+public class CoroutineAdapter
+{
+    public class Adaptor { }
+}
+
+public class Adapt_IMessage
+{
+    public class Adaptor { }
+}
+
+public static class TalkingDataGA
+{
+    public static void OnStart(string kAppID, string kChannelID) => Console.WriteLine($"analytics: start {kChannelID}");
+}
+
+public class TDGAManager
+{
+    public static TDGAManager Instance { get; } = new TDGAManager();
+    public void Start() => Console.WriteLine("analytics: session start");
+    public void End() => Console.WriteLine("analytics: session end");
+}
