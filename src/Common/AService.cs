@@ -31,22 +31,4 @@ namespace Common
         {
         }
     }
-
-    public class TService : AService
-    {
-        public TService() { throw new NotImplementedException("network library issue"); }
-        public TService(IPEndPoint ipEndPoint, Func<string, bool> kCanConnectFunc) { throw new NotImplementedException("network library issue"); }
-    }
-
-    public class WService : AService
-    {
-        public WService() { throw new NotImplementedException("network library issue"); }
-        public WService(IPEndPoint ipEndPoint, Func<string, bool> kCanConnectFunc) { throw new NotImplementedException("network library issue"); }
-    }
-
-    public class HService : AService
-    {
-        public HService() { throw new NotImplementedException("network library issue"); }
-        public HService(IPEndPoint ipEndPoint, Func<string, bool> kCanConnectFunc) { throw new NotImplementedException("network library issue"); }
-    }
 }

@@ -66,6 +66,26 @@ namespace Common
         }
 
         /// <summary>
+        /// Copies up to count bytes from the front into buffer without taking them.
+        /// </summary>
+        public int Peek(byte[] buffer, int count)
+        {
+            count = Math.Min(count, Count);
+            int iIndex = FirstIndex;
+            LinkedListNode<byte[]> kNode = m_kChunks.First;
+            for (int i = 0; i < count; i++, iIndex++)
+            {
+                if (iIndex == ChunkSize)
+                {
+                    kNode = kNode.Next;
+                    iIndex = 0;
+                }
+                buffer[i] = kNode.Value[iIndex];
+            }
+            return count;
+        }
+
+        /// <summary>
         /// Appends buffer at the end.
         /// </summary>
         public void SendTo(byte[] buffer)

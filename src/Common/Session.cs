@@ -31,7 +31,7 @@ namespace Common
     /// <summary>
     /// One connection of a Network. A packet body is the source AppType byte, the target AppType
     /// byte, the int16 opcode and the payload; the receive callback gets the payload's offset and
-    /// its end position.
+    /// its end position. HTTP bytes go through as they are.
     /// </summary>
     public class Session : ASession
     {
@@ -49,7 +49,7 @@ namespace Common
 
         public ChannelType ChannelType => m_kChannel.ChannelType;
 
-        public AChannel Channel => m_kChannel;
+        private bool IsHttp => m_kChannel.CurrentNetworkProtocol == NetworkProtocol.HTTP || m_kChannel.CurrentNetworkProtocol == NetworkProtocol.HTTPS;
 
         public bool IsValid()
         {
@@ -93,6 +93,12 @@ namespace Common
                 }
                 if (Id == 0)
                     return;
+                if (IsHttp)
+                {
+                    // HTTP carries no head: the callback gets what arrived, from offset 0.
+                    m_kOnReceive?.Invoke(this, AppType.AT_None, AppType.AT_None, 0, kPacket.Bytes, 0, kPacket.Length);
+                    continue;
+                }
                 if (kPacket.Length < HEAD_SIZE)
                 {
                     LoggerLib.Error($"Logic Error! packet too short: {kPacket.Length}");
@@ -115,6 +121,11 @@ namespace Common
             if (Id == 0)
             {
                 LoggerLib.Error("Logic Error! session is disposed, OpCode: " + iOpCode);
+                return;
+            }
+            if (IsHttp)
+            {
+                m_kChannel.Send(kPayload);
                 return;
             }
             byte[] kBody = new byte[HEAD_SIZE + kPayload.Length];
