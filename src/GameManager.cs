@@ -115,6 +115,7 @@ public class GameManager : MonoBehaviour
             case GAME_STATE.FightPlayBack: m_kGameState = new GameStateFightPlayBack(); break;
             case GAME_STATE.FightLoading: m_kGameState = new GameStateFightLoading(); break;
         }
+        Debug.Log("GameState: " + m_kGameState.m_kCurrentState);
         m_kGameState.Start();
         return m_kGameState;
     }

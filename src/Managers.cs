@@ -20,8 +20,17 @@ public class AudioManager
         get { return m_kInstance ?? (m_kInstance = new AudioManager()); }
     }
 
-    public void Update(float dt) => throw new NotImplementedException("start-up issue");
-    public void PlayAudioEffect(string kName, int iLoop) => throw new NotImplementedException("main screen issue");
+    /// <summary>
+    /// The engine stand-in has no sound: a played clip is only logged.
+    /// </summary>
+    public void PlayAudioEffect(string kName, int iLoop)
+    {
+        Common.LoggerLib.Debug("音效 " + kName);
+    }
+
+    public void Update(float dt)
+    {
+    }
 }
 
 public class EffectManager
@@ -32,5 +41,7 @@ public class EffectManager
         get { return m_kInstance ?? (m_kInstance = new EffectManager()); }
     }
 
-    public void Update(float dt) => throw new NotImplementedException("start-up issue");
+    public void Update(float dt)
+    {
+    }
 }

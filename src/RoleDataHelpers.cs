@@ -4,7 +4,19 @@ using Protocol;
 
 public static class UserHelper
 {
-    public static void ExcuteRoleAsset(UserAsset kUserAsset, DB_ROLE_INFO kRoleInfo) => throw new NotImplementedException("login issue");
+    /// <summary>
+    /// Takes the role data from the game server; the role's seed drives its lottery draws.
+    /// </summary>
+    public static void ExcuteRoleAsset(UserAsset kUserAsset, DB_ROLE_INFO kRoleInfo)
+    {
+        kUserAsset.m_iRoleID = kRoleInfo.RoleID;
+        kUserAsset.m_kRoleName = kRoleInfo.RoleName;
+        kUserAsset.m_kRoleDetailedData = kRoleInfo.DetailedData ?? new DB_ROLE_DETAILED_DATA();
+        kUserAsset.m_kRoleDetailedData.CareerInfo = kUserAsset.m_kRoleDetailedData.CareerInfo ?? new DB_CAREER_INFO();
+        kUserAsset.m_kRoleDetailedData.UserSetting = kUserAsset.m_kRoleDetailedData.UserSetting ?? new DB_USER_SETTING();
+        kUserAsset.m_kRandomSeed = new Random(kRoleInfo.RandomSeed);
+        kUserAsset.ScoreRaceRank = ScoreRaceHelper.CalScoreRaceRank(kUserAsset.m_kRoleDetailedData.ScoreRaceRankScore);
+    }
     public static void ExcuteUpdateRoleExp(UserAsset kUserAsset, int iExp) => throw new NotImplementedException("role data messages issue");
     public static void ExcuteChangeRoleName(UserAsset kUserAsset, string kRoleName) => throw new NotImplementedException("role data messages issue");
     public static void ExcuteChangeCharacterID(UserAsset kUserAsset, int iCharacterID) => throw new NotImplementedException("role data messages issue");

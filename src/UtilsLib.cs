@@ -40,18 +40,21 @@ public static class PathHelper
 public static class FileUtils
 {
     /// <summary>
-    /// bCreate: a missing or empty file gives a new T instead of null.
+    /// bCreate: a missing file is written with a new T, which is returned.
     /// </summary>
     public static T ReadJsonFile<T>(string kPath, bool bCreate) where T : new()
     {
-        if (!System.IO.File.Exists(kPath))
-            return bCreate ? new T() : default;
-        T kData = Newtonsoft.Json.JsonConvert.DeserializeObject<T>(System.IO.File.ReadAllText(kPath));
-        return kData == null && bCreate ? new T() : kData;
+        if (System.IO.File.Exists(kPath))
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(System.IO.File.ReadAllText(kPath));
+        if (!bCreate)
+            return default;
+        T kData = new T();
+        WriteJsonThread(kPath, kData, true);
+        return kData;
     }
 
     /// <summary>
-    /// Called from a worker thread. bCreate: the folder is made when missing.
+    /// Called from the save thread. bCreate: the folder is made when missing.
     /// </summary>
     public static void WriteJsonThread<T>(string kPath, T kData, bool bCreate)
     {

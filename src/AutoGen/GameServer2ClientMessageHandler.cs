@@ -881,6 +881,11 @@ namespace AutoGen
         private void run(ASession kSession)
         {
             UserHelper.ExcuteRoleAsset(UserManager.Instance.m_kUserAsset, this.m_kMessage.RoleInfo);
+            // The role data is what the loading state waits for.
+            if (GameManager.Instance.CurrentGameState == GAME_STATE.Loading)
+            {
+                GameManager.Instance.EndGameState(false);
+            }
         }
 
         public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
