@@ -138,9 +138,26 @@ public class GameStateMain : GameStateBase
         m_kCurrentState = GAME_STATE.Main;
         m_kNextState = GAME_STATE.FightLoading;
     }
-    public override void Start() => throw new NotImplementedException("main screen issue");
-    public override void Update(float dt) => throw new NotImplementedException("main screen issue");
-    public override void End() => throw new NotImplementedException("main screen issue");
+
+    public override void Start()
+    {
+        UIManager.Instance.Clear();
+        UIManager.Instance.CreateUI<UIMain>(UI_LAYOUT.Normal);
+    }
+
+    public override void Update(float dt)
+    {
+        NetManager.Instance.Update(dt);
+        UserManager.Instance.Update(dt);
+        AudioManager.Instance.Update(dt);
+        UIManager.Instance.Update(dt);
+        LogTipsManager.Instance.Update(dt);
+        TimerManager.Instance.Update(dt);
+    }
+
+    public override void End()
+    {
+    }
 }
 
 public class GameStateFightLoading : GameStateBase

@@ -809,6 +809,7 @@ namespace AutoGen
         {
             UserManager.Instance.m_kUserAsset.m_iLastHeartRltBeatTime = TimerManager.Instance.Tick;
             NetManager.Instance.NetWorkDelay = TimerManager.Instance.Tick;
+            LoggerLib.Debug($"网络延迟 {NetManager.Instance.NetWorkDelay}ms");
         }
 
         public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)

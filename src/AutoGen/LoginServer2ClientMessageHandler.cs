@@ -157,6 +157,7 @@ namespace AutoGen
         {
             // The setter turns the arrival tick into the time since the request.
             NetManager.Instance.NetWorkDelay = TimerManager.Instance.Tick;
+            LoggerLib.Debug($"网络延迟 {NetManager.Instance.NetWorkDelay}ms");
         }
 
         public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
