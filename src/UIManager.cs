@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using Spine.Unity;
 using UnityEngine;
@@ -142,12 +141,6 @@ public class UISubBase
     {
         Object.Destroy(m_kGameObject);
     }
-}
-
-public class VirtualList : MonoBehaviour
-{
-    public UnityEvent<GameObject, int> m_kActiveItem = new UnityEvent<GameObject, int>();
-    public void InitData(IList kDataList) => throw new System.NotImplementedException("main screen issue");
 }
 
 public class UIFight : UIBase { }

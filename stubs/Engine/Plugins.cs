@@ -22,7 +22,7 @@ namespace Spine.Unity
     {
         public SkeletonDataAsset skeletonDataAsset;
         public string initialSkinName;
-        public void Initialize(bool overwrite) { }
+        public void Initialize(bool overwrite) => Console.WriteLine($"[{gameObject.name}] {skeletonDataAsset?.name}");
     }
 }
 

@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.UI: the widgets the screens look up, without rendering.
+using System;
 using System.Xml;
 using UnityEngine.Events;
 
@@ -25,25 +26,46 @@ namespace UnityEngine.UI
                 if (m_bIsOn == value)
                     return;
                 m_bIsOn = value;
+                // Under a ToggleGroup, switching one on switches the others off.
+                if (value && transform.parent?.GetComponent<ToggleGroup>() != null)
+                    for (int i = 0; i < transform.parent.childCount; i++)
+                        if (transform.parent.GetChild(i).GetComponent<Toggle>() is Toggle kOther && kOther != this)
+                            kOther.isOn = false;
                 onValueChanged.Invoke(value);
             }
         }
 
-        internal override void CopyFrom(Component kSource) => m_bIsOn = ((Toggle)kSource).m_bIsOn;
-        internal override void Load(XmlElement kNode) => m_bIsOn = kNode.GetAttribute("isOn") == "true";
+        protected internal override void CopyFrom(Component kSource) => m_bIsOn = ((Toggle)kSource).m_bIsOn;
+        protected internal override void Load(XmlElement kNode) => m_bIsOn = kNode.GetAttribute("isOn") == "true";
     }
+
+    public class ToggleGroup : Behaviour { }
 
     public class Image : Behaviour
     {
         public Sprite sprite { get; set; }
     }
 
+    /// <summary>
+    /// The stand-in's rendering: a changed text of a scene object is printed.
+    /// </summary>
     public class Text : Behaviour
     {
-        public virtual string text { get; set; } = "";
+        private string m_kText = "";
 
-        internal override void CopyFrom(Component kSource) => text = ((Text)kSource).text;
-        internal override void Load(XmlElement kNode) => text = kNode.GetAttribute("text");
+        public virtual string text
+        {
+            get => m_kText;
+            set
+            {
+                if (m_kText != value && gameObject != null && gameObject.inScene)
+                    Console.WriteLine($"[{gameObject.name}] {value}");
+                m_kText = value;
+            }
+        }
+
+        protected internal override void CopyFrom(Component kSource) => text = ((Text)kSource).text;
+        protected internal override void Load(XmlElement kNode) => text = kNode.GetAttribute("text");
     }
 
     public class InputField : Behaviour

@@ -37,8 +37,8 @@ namespace UnityEngine
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
         // Copies what a prefab holds; listeners and other run-time state are not copied.
-        internal virtual void CopyFrom(Component kSource) { }
-        internal virtual void Load(XmlElement kNode) { }
+        protected internal virtual void CopyFrom(Component kSource) { }
+        protected internal virtual void Load(XmlElement kNode) { }
     }
 
     public class Behaviour : Component
@@ -68,8 +68,9 @@ namespace UnityEngine
         private readonly List<Component> m_kComponents = new List<Component>();
         public Transform transform { get; private set; }
         public bool activeSelf { get; private set; } = true;
-        public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => activeSelf && (transform.parent == null ? EngineLoop.m_kRoots.Contains(this) : transform.parent.gameObject.activeInHierarchy);
         public GameObject gameObject => this;
+        public bool inScene => transform.parent == null ? EngineLoop.m_kRoots.Contains(this) : transform.parent.gameObject.inScene;
 
         public GameObject(string name) : this(name, true) { }
 
@@ -172,20 +173,20 @@ namespace UnityEngine
                 kParent.m_kChildren.Add(this);
         }
 
-        internal override void CopyFrom(Component kSource) => localPosition = ((Transform)kSource).localPosition;
+        protected internal override void CopyFrom(Component kSource) => localPosition = ((Transform)kSource).localPosition;
     }
 
     public sealed class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; }
 
-        internal override void CopyFrom(Component kSource)
+        protected internal override void CopyFrom(Component kSource)
         {
             base.CopyFrom(kSource);
             sizeDelta = ((RectTransform)kSource).sizeDelta;
         }
 
-        internal override void Load(XmlElement kNode)
+        protected internal override void Load(XmlElement kNode)
         {
             string[] kSize = kNode.GetAttribute("size").Split(',');
             if (kSize.Length == 2)

@@ -35,9 +35,9 @@ public class GameServerStandIn
     public GameServerStandIn()
     {
         // Roles of other players, so the rank lists have something to sort.
-        addRole("剑客老王", 420, 3, 5);
-        addRole("法师小李", 180, 7, 2);
-        addRole("游侠阿飞", 650, 1, 9);
+        addRole("剑客老王", 420, 3, 5).DetailedData.CharacterID = 1;
+        addRole("法师小李", 180, 7, 2).DetailedData.CharacterID = 2;
+        addRole("游侠阿飞", 650, 1, 9).DetailedData.CharacterID = 3;
     }
 
     /// <summary>
