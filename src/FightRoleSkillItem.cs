@@ -29,13 +29,29 @@ public class FightRoleSkillItem
     public int m_iForbidCureLayer;
     public List<FightRoleSkillActionItem> m_kSkillActionItemList = new List<FightRoleSkillActionItem>();
 
-    public bool IsForbidCure => throw new NotImplementedException("skill effects issue");
+    /// <summary>
+    /// Any forbid-cure layer blocks healing.
+    /// </summary>
+    public bool IsForbidCure => m_iForbidCureLayer > 0;
 
-    public int CostHP(int iValue) => throw new NotImplementedException("skill effects issue");
+    /// <summary>
+    /// Takes up to iValue HP, never below zero, and returns what was really taken.
+    /// </summary>
+    public int CostHP(int iValue)
+    {
+        int iCost = Math.Max(0, Math.Min(iValue, m_iCurrentHP));
+        m_iCurrentHP -= iCost;
+        return iCost;
+    }
 }
 
+/// <summary>
+/// An effect of a skill on a fight role's skill item. It lasts up to the tick it is given
+/// (iDuringTick) and takes hold with its config's chance out of 10000 (iProp).
+/// </summary>
 public abstract class SkillEffectBase
 {
+    public int m_iDuringTick;
     public bool m_bValid;
     public Config_SkillEffect_Object m_kObject;
     public SKILL_RELEASE_TYPE m_kReleaseType;
@@ -44,15 +60,24 @@ public abstract class SkillEffectBase
 
     protected SkillEffectBase(int iDuringTick, Config_SkillEffect_Object kObject, SKILL_RELEASE_TYPE kSkillReleaseType, long iSkillLogicID, long iLogicID)
     {
+        m_iDuringTick = iDuringTick;
         m_kObject = kObject;
         m_kReleaseType = kSkillReleaseType;
         m_iReleaseLogicID = iSkillLogicID;
         m_iLogicID = iLogicID;
     }
 
-    public int RealEffectValue => throw new NotImplementedException("skill effects issue");
+    public int RealEffectValue => m_kObject.iEffectValue;
 
-    public bool CheckCanValid(int iCurrentTick, Random kRandom) => throw new NotImplementedException("skill effects issue");
+    /// <summary>
+    /// Past its last tick the effect no longer takes hold; within it, one draw decides the chance.
+    /// </summary>
+    public bool CheckCanValid(int iCurrentTick, Random kRandom)
+    {
+        if (iCurrentTick > m_iDuringTick)
+            return false;
+        return kRandom.Next(0, 10000) < m_kObject.iProp;
+    }
 
     public abstract void ValidEffect(FightRoleSkillItem kRoleSkillItem, long iAttackLogicID, int iCurrentTick, Random kRandom);
 

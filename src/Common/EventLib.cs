@@ -47,6 +47,13 @@ namespace Common
                 kEvent += kHandler;
         }
 
+        public static void AddListener<T1, T2, T3, T4, T5, T6>(string kEventName, Action<T1, T2, T3, T4, T5, T6> kHandler)
+        {
+            ActionEvent<T1, T2, T3, T4, T5, T6> kEvent = GetEvent<ActionEvent<T1, T2, T3, T4, T5, T6>>(kEventName);
+            if (kEvent != null)
+                kEvent += kHandler;
+        }
+
         public static void RemoveListener(string kEventName, Action kHandler)
         {
             if (m_kEventDict.TryGetValue(kEventName, out IEvent kEvent))
@@ -60,6 +67,12 @@ namespace Common
         }
 
         public static void RemoveListener<T1, T2>(string kEventName, Action<T1, T2> kHandler)
+        {
+            if (m_kEventDict.TryGetValue(kEventName, out IEvent kEvent))
+                kEvent.Dispose(kHandler);
+        }
+
+        public static void RemoveListener<T1, T2, T3, T4, T5, T6>(string kEventName, Action<T1, T2, T3, T4, T5, T6> kHandler)
         {
             if (m_kEventDict.TryGetValue(kEventName, out IEvent kEvent))
                 kEvent.Dispose(kHandler);
