@@ -20,6 +20,8 @@ public class FightRoleSkillItem
     public long m_iLogicID;
     public int m_iConfigID;
     public int m_iStarLevel;
+    public int m_iPos;
+    public bool m_bLineUp;
     public int m_iCurrentHP;
     public int m_iSilentLayer;
     public int m_iDisarmLayer;
@@ -28,6 +30,19 @@ public class FightRoleSkillItem
     public int m_iImmuneLayer;
     public int m_iForbidCureLayer;
     public List<FightRoleSkillActionItem> m_kSkillActionItemList = new List<FightRoleSkillActionItem>();
+
+    public FightRoleSkillItem()
+    {
+    }
+
+    public FightRoleSkillItem(Protocol.ST_FIGHT_SKILL_ITEM kSkill)
+    {
+        m_iLogicID = kSkill.LogicID;
+        m_iConfigID = kSkill.ConfigID;
+        m_iStarLevel = kSkill.StarLevel;
+        m_iPos = kSkill.Pos;
+        m_bLineUp = kSkill.IsLineUp;
+    }
 
     /// <summary>
     /// Any forbid-cure layer blocks healing.

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Common;
 using Protocol;
 
@@ -41,8 +42,10 @@ public class GameStateLogin : GameStateBase
 
     public override void Start()
     {
-        // A new login starts with fresh user data and no pending reconnect.
+        // A new login starts with fresh user data, no pending reconnect and no old game link.
         UserManager.Instance.Start();
+        NetManager.Instance.NetworkACGameGateway?.Dispose();
+        NetManager.Instance.NetworkACGameGateway = null;
         if (NetManager.Instance.NetworkACLoginGateway == null)
             NetManager.Instance.Start();
         UIManager.Instance.Clear();
@@ -160,6 +163,9 @@ public class GameStateMain : GameStateBase
     }
 }
 
+/// <summary>
+/// Shows the fight once its data is in (NotifyFightStart, or ReStart with NotifyFightReStart).
+/// </summary>
 public class GameStateFightLoading : GameStateBase
 {
     public GameStateFightLoading()
@@ -167,12 +173,30 @@ public class GameStateFightLoading : GameStateBase
         m_kCurrentState = GAME_STATE.FightLoading;
         m_kNextState = GAME_STATE.Fight;
     }
-    public override void Start() => throw new NotImplementedException("fight issue");
-    public override void Update(float dt) => throw new NotImplementedException("fight issue");
-    public override void End() => throw new NotImplementedException("fight issue");
-    public void ReStart(MG_CG_NOTIFY_FIGHT_RE_START kMessage) => throw new NotImplementedException("fight issue");
+
+    public override void Start()
+    {
+        UIManager.Instance.Clear();
+        GameManager.Instance.EndGameState();
+    }
+
+    public void ReStart(MG_CG_NOTIFY_FIGHT_RE_START kMessage)
+    {
+        FightManager.Instance.Start(kMessage.FightData);
+    }
+
+    public override void Update(float dt)
+    {
+    }
+
+    public override void End()
+    {
+    }
 }
 
+/// <summary>
+/// Plays back the latest cached fight record until its state's countdown is over, then Main.
+/// </summary>
 public class GameStateFightPlayBack : GameStateBase
 {
     public GameStateFightPlayBack()
@@ -180,7 +204,34 @@ public class GameStateFightPlayBack : GameStateBase
         m_kCurrentState = GAME_STATE.FightPlayBack;
         m_kNextState = GAME_STATE.Main;
     }
-    public override void Start() => throw new NotImplementedException("fight issue");
-    public override void Update(float dt) => throw new NotImplementedException("fight issue");
-    public override void End() => throw new NotImplementedException("fight issue");
+
+    public override void Start()
+    {
+        UIManager.Instance.Clear();
+        ST_FIGHT_RECORD_DETAILED_DATA kRecord = UserManager.Instance.m_kFightRecordCacheDic.Values.LastOrDefault();
+        if (kRecord?.FightData == null)
+        {
+            LogTipsManager.Instance.AddTipsContent(GameError.GeRecordMiss);
+            GameManager.Instance.EndGameState();
+            return;
+        }
+        FightManager.Instance.m_kFightInstance = new FightInstance(kRecord.FightData);
+        UIManager.Instance.CreateUI<UIFight>(UI_LAYOUT.Normal);
+    }
+
+    public override void Update(float dt)
+    {
+        NetManager.Instance.Update(dt);
+        UserManager.Instance.Update(dt);
+        UIManager.Instance.Update(dt);
+        LogTipsManager.Instance.Update(dt);
+        FightManager.Instance.Update(dt, dt);
+        if (FightManager.Instance.m_kFightInstance?.m_kFightState.m_fCuteDownTime <= 0)
+            GameManager.Instance.EndGameState();
+    }
+
+    public override void End()
+    {
+        FightManager.Instance.End();
+    }
 }

@@ -1,9 +1,15 @@
 using System;
 using System.Collections.Generic;
+using Common;
 using Protocol;
 
 public static class UserHelper
 {
+    /// <summary>
+    /// Experience a role needs per level: a level-N role needs N times this to reach N + 1.
+    /// </summary>
+    public static int m_iLevelExp = 100;
+
     /// <summary>
     /// Takes the role data from the game server; the role's seed drives its lottery draws.
     /// </summary>
@@ -17,37 +23,228 @@ public static class UserHelper
         kUserAsset.m_kRandomSeed = new Random(kRoleInfo.RandomSeed);
         kUserAsset.ScoreRaceRank = ScoreRaceHelper.CalScoreRaceRank(kUserAsset.m_kRoleDetailedData.ScoreRaceRankScore);
     }
-    public static void ExcuteUpdateRoleExp(UserAsset kUserAsset, int iExp) => throw new NotImplementedException("role data messages issue");
-    public static void ExcuteChangeRoleName(UserAsset kUserAsset, string kRoleName) => throw new NotImplementedException("role data messages issue");
-    public static void ExcuteChangeCharacterID(UserAsset kUserAsset, int iCharacterID) => throw new NotImplementedException("role data messages issue");
-    public static void ExcuteCharacterHeadIconID(UserAsset kUserAsset, int iHeadIconID) => throw new NotImplementedException("role data messages issue");
-    public static void ExcuteCharacterFrameID(UserAsset kUserAsset, int iFrameID) => throw new NotImplementedException("role data messages issue");
-    public static void ExcuteChangeShowAchieveID(UserAsset kUserAsset, int iIndex, int iConfigID) => throw new NotImplementedException("role data messages issue");
+
+    public static void ExcuteUpdateRoleExp(UserAsset kUserAsset, int iExp)
+    {
+        DB_ROLE_DETAILED_DATA kData = kUserAsset.m_kRoleDetailedData;
+        kData.Level = Math.Max(kData.Level, 1);
+        kData.Exp += iExp;
+        while (kData.Exp >= kData.Level * m_iLevelExp)
+        {
+            kData.Exp -= kData.Level * m_iLevelExp;
+            kData.Level++;
+        }
+    }
+
+    public static void ExcuteChangeRoleName(UserAsset kUserAsset, string kRoleName)
+    {
+        kUserAsset.m_kRoleName = kRoleName;
+    }
+
+    public static void ExcuteChangeCharacterID(UserAsset kUserAsset, int iCharacterID)
+    {
+        kUserAsset.m_kRoleDetailedData.CharacterID = iCharacterID;
+    }
+
+    public static void ExcuteCharacterHeadIconID(UserAsset kUserAsset, int iHeadIconID)
+    {
+        kUserAsset.m_kRoleDetailedData.CharacterHeadIconID = iHeadIconID;
+    }
+
+    public static void ExcuteCharacterFrameID(UserAsset kUserAsset, int iFrameID)
+    {
+        kUserAsset.m_kRoleDetailedData.CharacterFrameID = iFrameID;
+    }
+
+    /// <summary>
+    /// Slots before iIndex that were never set read 0.
+    /// </summary>
+    public static void ExcuteChangeShowAchieveID(UserAsset kUserAsset, int iIndex, int iConfigID)
+    {
+        if (iIndex < 0)
+        {
+            LoggerLib.Error("Logic Error! index " + iIndex);
+            return;
+        }
+        var kList = kUserAsset.m_kRoleDetailedData.ShowAchieveIDList;
+        while (kList.Count <= iIndex)
+            kList.Add(0);
+        kList[iIndex] = iConfigID;
+    }
 }
 
 public static class AssetItemsHelper
 {
-    public static bool CheckAssetItemIsEnough(UserAsset kUserAsset, int iConfigID, int iCount, bool bHint) => throw new NotImplementedException("role data messages issue");
-    public static void ExcuteReduceAssetItem(UserAsset kUserAsset, int iConfigID, int iCount) => throw new NotImplementedException("role data messages issue");
-    public static void ExcuteAddAssetItemCount(UserAsset kUserAsset, int iConfigID, int iCount) => throw new NotImplementedException("role data messages issue");
+    public static int GetAssetItemCount(UserAsset kUserAsset, int iConfigID)
+    {
+        foreach (ST_ASSET_ITEM kItem in kUserAsset.m_kRoleDetailedData.AssetItemList)
+        {
+            if (kItem.ConfigID == iConfigID)
+                return kItem.Count;
+        }
+        return 0;
+    }
+
+    /// <summary>
+    /// Short with bHint broadcasts AssetItemHint with the item's config id.
+    /// </summary>
+    public static bool CheckAssetItemIsEnough(UserAsset kUserAsset, int iConfigID, int iCount, bool bHint)
+    {
+        if (GetAssetItemCount(kUserAsset, iConfigID) >= iCount)
+            return true;
+        if (bHint)
+            EventLib.Broadcast(AssetItemsHelper_Event.AssetItemHint, iConfigID);
+        return false;
+    }
+
+    public static void ExcuteReduceAssetItem(UserAsset kUserAsset, int iConfigID, int iCount)
+    {
+        ExcuteAddAssetItemCount(kUserAsset, iConfigID, -Math.Min(iCount, GetAssetItemCount(kUserAsset, iConfigID)));
+    }
+
+    public static void ExcuteAddAssetItemCount(UserAsset kUserAsset, int iConfigID, int iCount)
+    {
+        var kList = kUserAsset.m_kRoleDetailedData.AssetItemList;
+        ST_ASSET_ITEM kItem = null;
+        foreach (ST_ASSET_ITEM kOne in kList)
+        {
+            if (kOne.ConfigID == iConfigID)
+                kItem = kOne;
+        }
+        if (kItem == null)
+        {
+            kItem = new ST_ASSET_ITEM { ConfigID = iConfigID };
+            kList.Add(kItem);
+        }
+        kItem.Count += iCount;
+    }
 }
 
 public static class SkillItemsHelper
 {
     public static int m_iMaxSkillList = 200;
-    public static bool CheckIsSkillItemOwn(UserAsset kUserAsset, int iSkillConfigID) => throw new NotImplementedException("role data messages issue");
-    public static bool CheckIsSkillGroupImportant(UserAsset kUserAsset, List<int> kGroup, int iSkillConfigID) => throw new NotImplementedException("role data messages issue");
-    public static ST_ROLE_SKILL_ITEM ExcuteLotteryDrawSkillItem(UserAsset kUserAsset, int iSkillConfigID) => throw new NotImplementedException("role data messages issue");
-    public static void ExcuteUpdateSkillItemExp(UserAsset kUserAsset, long iSkillLogicID, int iExp) => throw new NotImplementedException("role data messages issue");
-    public static void ExcuteUpdateSkillItemLevel(UserAsset kUserAsset, long iSkillLogicID) => throw new NotImplementedException("role data messages issue");
-    public static void ExcuteUpdateSkillItemStage(UserAsset kUserAsset, long iSkillLogicID) => throw new NotImplementedException("role data messages issue");
-    public static void ExcuteDecomposeSkillItem(UserAsset kUserAsset, long iSkillLogicID, int iCount) => throw new NotImplementedException("role data messages issue");
-    public static void ExcuteResolveSkillItem(UserAsset kUserAsset, IList<long> kSkillLogicIDList) => throw new NotImplementedException("role data messages issue");
-    public static void ExcuteLockSkillItem(UserAsset kUserAsset, long iSkillLogicID, bool bIsLock) => throw new NotImplementedException("role data messages issue");
+
+    private static ST_ROLE_SKILL_ITEM find(UserAsset kUserAsset, long iSkillLogicID)
+    {
+        foreach (ST_ROLE_SKILL_ITEM kItem in kUserAsset.m_kRoleDetailedData.SkillItemList)
+        {
+            if (kItem.LogicID == iSkillLogicID)
+                return kItem;
+        }
+        LoggerLib.Error("找不到技能 " + iSkillLogicID);
+        return null;
+    }
+
+    public static bool CheckIsSkillItemOwn(UserAsset kUserAsset, int iSkillConfigID)
+    {
+        foreach (ST_ROLE_SKILL_ITEM kItem in kUserAsset.m_kRoleDetailedData.SkillItemList)
+        {
+            if (kItem.ConfigID == iSkillConfigID)
+                return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// A group matters to a drawn skill when the user owns another skill of that group.
+    /// </summary>
+    public static bool CheckIsSkillGroupImportant(UserAsset kUserAsset, List<int> kGroup, int iSkillConfigID)
+    {
+        if (kGroup == null)
+            return false;
+        foreach (int iConfigID in kGroup)
+        {
+            if (iConfigID != iSkillConfigID && CheckIsSkillItemOwn(kUserAsset, iConfigID))
+                return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// A skill already owned is counted to that item; a new one becomes a level 1 item.
+    /// </summary>
+    public static ST_ROLE_SKILL_ITEM ExcuteLotteryDrawSkillItem(UserAsset kUserAsset, int iSkillConfigID)
+    {
+        foreach (ST_ROLE_SKILL_ITEM kOwn in kUserAsset.m_kRoleDetailedData.SkillItemList)
+        {
+            if (kOwn.ConfigID == iSkillConfigID)
+            {
+                kOwn.Count++;
+                return kOwn;
+            }
+        }
+        var kItem = new ST_ROLE_SKILL_ITEM { LogicID = IDGenerater.NextID(), ConfigID = iSkillConfigID, Level = 1, Stage = 1, Count = 1 };
+        kUserAsset.m_kRoleDetailedData.SkillItemList.Add(kItem);
+        return kItem;
+    }
+
+    public static void ExcuteUpdateSkillItemExp(UserAsset kUserAsset, long iSkillLogicID, int iExp)
+    {
+        ST_ROLE_SKILL_ITEM kItem = find(kUserAsset, iSkillLogicID);
+        if (kItem != null)
+            kItem.Exp += iExp;
+    }
+
+    public static void ExcuteUpdateSkillItemLevel(UserAsset kUserAsset, long iSkillLogicID)
+    {
+        ST_ROLE_SKILL_ITEM kItem = find(kUserAsset, iSkillLogicID);
+        if (kItem == null)
+            return;
+        kItem.Level++;
+        EventLib.Broadcast(SkillItemsHelper_Event.SkillLevelUp, iSkillLogicID);
+    }
+
+    public static void ExcuteUpdateSkillItemStage(UserAsset kUserAsset, long iSkillLogicID)
+    {
+        ST_ROLE_SKILL_ITEM kItem = find(kUserAsset, iSkillLogicID);
+        if (kItem == null)
+            return;
+        kItem.Stage++;
+        EventLib.Broadcast(SkillItemsHelper_Event.SkillStageUp, iSkillLogicID);
+    }
+
+    /// <summary>
+    /// Takes iCount copies off the item; the item goes when none is left.
+    /// </summary>
+    public static void ExcuteDecomposeSkillItem(UserAsset kUserAsset, long iSkillLogicID, int iCount)
+    {
+        ST_ROLE_SKILL_ITEM kItem = find(kUserAsset, iSkillLogicID);
+        if (kItem == null)
+            return;
+        kItem.Count -= iCount;
+        if (kItem.Count <= 0)
+            kUserAsset.m_kRoleDetailedData.SkillItemList.Remove(kItem);
+    }
+
+    public static void ExcuteResolveSkillItem(UserAsset kUserAsset, IList<long> kSkillLogicIDList)
+    {
+        foreach (long iSkillLogicID in kSkillLogicIDList)
+        {
+            ST_ROLE_SKILL_ITEM kItem = find(kUserAsset, iSkillLogicID);
+            if (kItem != null)
+                kUserAsset.m_kRoleDetailedData.SkillItemList.Remove(kItem);
+        }
+        EventLib.Broadcast(SkillItemsHelper_Event.SkillResolve, kSkillLogicIDList.Count);
+    }
+
+    public static void ExcuteLockSkillItem(UserAsset kUserAsset, long iSkillLogicID, bool bIsLock)
+    {
+        ST_ROLE_SKILL_ITEM kItem = find(kUserAsset, iSkillLogicID);
+        if (kItem != null)
+            kItem.IsLock = bIsLock;
+    }
 }
 
 public static class GuideHelper
 {
-    public static bool CheckIsCompleteGuide(UserAsset kUserAsset, USER_GUIDE_TYPE kGuideType) => throw new NotImplementedException("role data messages issue");
-    public static void ExcuteCompleteGuide(UserAsset kUserAsset, USER_GUIDE_TYPE kGuideType) => throw new NotImplementedException("role data messages issue");
+    public static bool CheckIsCompleteGuide(UserAsset kUserAsset, USER_GUIDE_TYPE kGuideType)
+    {
+        return kUserAsset.m_kRoleDetailedData.CompleteGuideList.Contains(kGuideType);
+    }
+
+    public static void ExcuteCompleteGuide(UserAsset kUserAsset, USER_GUIDE_TYPE kGuideType)
+    {
+        if (!CheckIsCompleteGuide(kUserAsset, kGuideType))
+            kUserAsset.m_kRoleDetailedData.CompleteGuideList.Add(kGuideType);
+    }
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Spine.Unity;
 using UnityEngine;
-using UnityEngine.Events;
 
 /// <summary>
 /// Creates screens from their views (Resources/UI/{class name}) under App/Canvas/Root_{layout} and
@@ -141,13 +140,4 @@ public class UISubBase
     {
         Object.Destroy(m_kGameObject);
     }
-}
-
-public class UIFight : UIBase { }
-
-public class UIFightAccount : UIBase { }
-
-public class UIFightAccountLogo : UIBase
-{
-    public UnityEvent m_kOnComplete = new UnityEvent();
 }

@@ -31,6 +31,11 @@ public class UserManager
         m_kUserAsset = new UserAsset();
         m_kUserAsset.m_iLastHeartRltBeatTime = TimerManager.Instance.Tick;
         m_kFightRecordCacheDic = new Dictionary<long, ST_FIGHT_RECORD_DETAILED_DATA>();
+        EventLib.AddListener<long, ST_FIGHT_RECORD_DETAILED_DATA>(UserManagerEvent.CacheFightRecord, onEventCallBack_CacheFightRecord);
+    }
+    private void onEventCallBack_CacheFightRecord(long iFightLogicID, ST_FIGHT_RECORD_DETAILED_DATA kRecord)
+    {
+        m_kFightRecordCacheDic[iFightLogicID] = kRecord;
     }
     public void Update(float unscaledDeltaTime)
     {

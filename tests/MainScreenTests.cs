@@ -17,9 +17,9 @@ public class MainScreenTests
 
     private static string RowText(GameObject kRow, string kName) => ReferenceCollector.Of(kRow).Get(kName).GetComponent<Text>().text;
 
-    private static void OpenRankList()
+    private static void OpenRankList(string kUser)
     {
-        Assert.True(Servers.InMain("ranker01"));
+        Assert.True(Servers.InMain(kUser));
         Servers.Logs.Clear();
         Servers.Click("Button_RankList");
         Assert.True(Pump.Until(() => new[] { "天梯排行榜", "夺冠排行榜", "连胜排行榜" }.All(k => Servers.Logs.Any(l => l.StartsWith(k)))));
@@ -40,7 +40,7 @@ public class MainScreenTests
     [Fact]
     public void RankListShowsSortedTabsOwnRankSelectionAndCloses()
     {
-        OpenRankList();
+        OpenRankList("ranker01");
         string[] kNames = Rows().Select(r => RowText(r, "Text_PlayerName")).ToArray();
         Assert.Equal(new[] { "游侠阿飞", "剑客老王", "法师小李" }, kNames.Take(3));
         Assert.Equal(new[] { "钻石", "黄金", "白银" }, Rows().Take(3).Select(r => RowText(r, "Text_RankScore")));
@@ -71,7 +71,7 @@ public class MainScreenTests
     [Fact]
     public void AbsentFromTheListReadsUnranked()
     {
-        OpenRankList();
+        OpenRankList("ranker02");
         var kReply = new MG_CG_RLT_SCORE_RACE_RANK();
         kReply.RoleInfoList.Add(new DB_ROLE_INFO { RoleID = 7, RoleName = "other", DetailedData = new DB_ROLE_DETAILED_DATA { CareerInfo = new DB_CAREER_INFO(), CharacterID = 1, CharacterHeadIconID = 1, CharacterFrameID = 1 } });
         byte[] kBytes = kReply.ToByteArray();

@@ -43,7 +43,7 @@ public static class Servers
     public static void Click(string kObject) => GameObject.Find(kObject).GetComponent<Button>().onClick.Invoke();
 
     /// <summary>
-    /// From the login screen, registers a new account (or logs in to it) and waits for Main.
+    /// From the login screen, registers a new account and waits for Main.
     /// </summary>
     public static bool InMain(string kUserName)
     {
@@ -54,7 +54,6 @@ public static class Servers
         Type("InputField_Password", "secret1");
         Type("InputField_ConfirmPassword", "secret1");
         Click("Button_Register");
-        Click("Button_Login");
         return Pump.Until(() => GameManager.Instance.CurrentGameState == GAME_STATE.Main);
     }
 

@@ -238,4 +238,37 @@ namespace Common
             return a;
         }
     }
+
+    /// <summary>
+    /// Three-argument form; same rules as the five-argument event.
+    /// </summary>
+    public class ActionEvent<T1, T2, T3> : IEvent
+    {
+        private Action<T1, T2, T3> action;
+
+        public void Dispose(object obj)
+        {
+            if (obj is Action<T1, T2, T3> kDispose)
+            {
+                action -= kDispose;
+            }
+        }
+
+        public void Invoke(params object[] kPara)
+        {
+            if (kPara.Length != 3)
+            {
+                LoggerLib.Error("事件参数长度错误");
+                return;
+            }
+
+            action?.Invoke((T1) kPara[0], (T2) kPara[1], (T3) kPara[2]);
+        }
+        public static ActionEvent<T1, T2, T3> operator +(ActionEvent<T1, T2, T3> a, Action<T1, T2, T3> b)
+        {
+            a.action -= b;
+            a.action += b;
+            return a;
+        }
+    }
 }

@@ -47,6 +47,13 @@ namespace Common
                 kEvent += kHandler;
         }
 
+        public static void AddListener<T1, T2, T3>(string kEventName, Action<T1, T2, T3> kHandler)
+        {
+            ActionEvent<T1, T2, T3> kEvent = GetEvent<ActionEvent<T1, T2, T3>>(kEventName);
+            if (kEvent != null)
+                kEvent += kHandler;
+        }
+
         public static void AddListener<T1, T2, T3, T4, T5, T6>(string kEventName, Action<T1, T2, T3, T4, T5, T6> kHandler)
         {
             ActionEvent<T1, T2, T3, T4, T5, T6> kEvent = GetEvent<ActionEvent<T1, T2, T3, T4, T5, T6>>(kEventName);

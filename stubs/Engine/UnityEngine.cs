@@ -360,21 +360,32 @@ namespace UnityEngine
         {
             Time.unscaledDeltaTime = fDeltaSeconds;
             m_kContext.RunPending();
+            // As in the engine, an exception in one script is logged and the frame goes on.
             foreach (MonoBehaviour kBehaviour in m_kRoots.ToArray().SelectMany(Active).OfType<MonoBehaviour>().ToArray())
             {
                 if (!kBehaviour.enabled)
                     continue;
-                if (!kBehaviour.m_bStarted)
-                {
-                    kBehaviour.m_bStarted = true;
-                    kBehaviour.Call("Start");
-                    continue;
-                }
-                kBehaviour.Call("Update");
+                bool bStart = !kBehaviour.m_bStarted;
+                kBehaviour.m_bStarted = true;
+                Run(() => kBehaviour.Call(bStart ? "Start" : "Update"));
             }
             foreach (Coroutine kCoroutine in m_kCoroutines.ToArray())
-                kCoroutine.Step(fDeltaSeconds);
+                Run(() => kCoroutine.Step(fDeltaSeconds), kCoroutine);
             m_kCoroutines.RemoveAll(c => c.m_bDone);
+        }
+
+        private static void Run(Action kAction, Coroutine kCoroutine = null)
+        {
+            try
+            {
+                kAction();
+            }
+            catch (Exception e)
+            {
+                if (kCoroutine != null)
+                    kCoroutine.m_bDone = true;
+                Debug.LogError((e as System.Reflection.TargetInvocationException)?.InnerException ?? e);
+            }
         }
 
         private static IEnumerable<Component> Active(GameObject kObject)
@@ -405,7 +416,7 @@ namespace UnityEngine
                             return;
                         kItem = m_kQueue.Dequeue();
                     }
-                    kItem.Item1(kItem.Item2);
+                    Run(() => kItem.Item1(kItem.Item2));
                 }
             }
         }

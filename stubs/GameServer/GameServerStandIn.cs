@@ -27,6 +27,8 @@ public class GameServerStandIn
     private readonly Dictionary<long, string> m_kGameSessions = new Dictionary<long, string>();
     private readonly Dictionary<long, long> m_kMatching = new Dictionary<long, long>();
     private ST_FIGHT_DATA m_kLastFight;
+    // The fight's seeded random, drawn as the client draws it to check each state notice.
+    private Random m_kFightRandom;
     private Network m_kLoginNetwork;
     private Network m_kGameNetwork;
     private IPEndPoint m_kGameEndPoint;
@@ -227,7 +229,10 @@ public class GameServerStandIn
                 if (m_kLastFight == null)
                     gameError(kSession, GameError.GeRecordMiss);
                 else
+                {
+                    m_kFightRandom = new Random(m_kLastFight.RandomSeed);
                     send(kSession, AppType.AT_GameServer, 1196, new MG_CG_RLT_RECONNECT_FIGHT { FightData = m_kLastFight });
+                }
                 break;
             case 1197:
             {
@@ -294,10 +299,11 @@ public class GameServerStandIn
         if (!m_kPushTypes.TryGetValue(iOpCode, out (AppType, Type) kPush))
             return "unknown opcode " + iOpCode;
         IMessage kMessage = null;
+        string kJson = kWords.Length > 2 ? kWords[2] : "{}";
         try
         {
             if (kPush.Item2 != null)
-                kMessage = JsonParser.Default.Parse(kWords.Length > 2 ? kWords[2] : "{}", (MessageDescriptor)kPush.Item2.GetProperty("Descriptor").GetValue(null));
+                kMessage = JsonParser.Default.Parse(kJson, (MessageDescriptor)kPush.Item2.GetProperty("Descriptor").GetValue(null));
         }
         catch (Exception e)
         {
@@ -307,6 +313,16 @@ public class GameServerStandIn
             m_kLastFight = kStart.FightData;
         else if (kMessage is MG_CG_NOTIFY_FIGHT_RE_START kReStart)
             m_kLastFight = kReStart.FightData;
+        if (kMessage is MG_CG_NOTIFY_FIGHT_START || kMessage is MG_CG_NOTIFY_FIGHT_RE_START)
+            m_kFightRandom = new Random(m_kLastFight?.RandomSeed ?? 0);
+        // A state notice that names no seed gets the fight's next draw, and the time it is sent.
+        if (kMessage is MG_CG_NOTIFY_NEXT_FIGHT_STATE kNext)
+        {
+            if (!kJson.Contains("extRandomSeed") && m_kFightRandom != null)
+                kNext.NextRandomSeed = m_kFightRandom.Next(0, 10000);
+            if (kNext.TickTime == 0)
+                kNext.TickTime = TimerManager.Instance.Tick;
+        }
         Network kNetwork = kPush.Item1 == AppType.AT_LoginServer ? m_kLoginNetwork : m_kGameNetwork;
         foreach (Session kSession in kNetwork.GetAllSession().Values.ToArray())
             send(kSession, kPush.Item1, iOpCode, kMessage);
