@@ -82,7 +82,7 @@ public static class LotterySkillPool
                     }
                     if (kOutLotterySkillItem.DiscountCount < kObject.kDiscountRatio.Count)
                     {
-                        fRate *= kObject.kDiscountRatio[kOutLotterySkillItem.DiscountCount] * 0.01f;
+                        fRate *= kObject.kDiscountRatio[kOutLotterySkillItem.DiscountCount] / 100f;
                     }
                 }
             }
@@ -132,7 +132,7 @@ public static class LotterySkillPool
                 {
                     if (kOutLotterySkillItem.DiscountCount < kObject.kDiscountRatio.Count)
                     {
-                        fRate *= kObject.kDiscountRatio[kOutLotterySkillItem.DiscountCount] * 0.01f;
+                        fRate *= kObject.kDiscountRatio[kOutLotterySkillItem.DiscountCount] / 100f;
                     }
                 }
                 if (kObject.kDiscountRatio != null && kOutLotterySkillItem.DiscountCount == 0)//检测当前如果为第一次抽取需要重置时间.

@@ -34,26 +34,31 @@ public static class UserHelper
             kData.Exp -= kData.Level * m_iLevelExp;
             kData.Level++;
         }
+        LoggerLib.Info($"角色等级 {kData.Level} 经验 {kData.Exp}");
     }
 
     public static void ExcuteChangeRoleName(UserAsset kUserAsset, string kRoleName)
     {
         kUserAsset.m_kRoleName = kRoleName;
+        LoggerLib.Info("角色名 " + kRoleName);
     }
 
     public static void ExcuteChangeCharacterID(UserAsset kUserAsset, int iCharacterID)
     {
         kUserAsset.m_kRoleDetailedData.CharacterID = iCharacterID;
+        LoggerLib.Info("角色形象 " + iCharacterID);
     }
 
     public static void ExcuteCharacterHeadIconID(UserAsset kUserAsset, int iHeadIconID)
     {
         kUserAsset.m_kRoleDetailedData.CharacterHeadIconID = iHeadIconID;
+        LoggerLib.Info("头像 " + iHeadIconID);
     }
 
     public static void ExcuteCharacterFrameID(UserAsset kUserAsset, int iFrameID)
     {
         kUserAsset.m_kRoleDetailedData.CharacterFrameID = iFrameID;
+        LoggerLib.Info("头像框 " + iFrameID);
     }
 
     /// <summary>
@@ -70,6 +75,7 @@ public static class UserHelper
         while (kList.Count <= iIndex)
             kList.Add(0);
         kList[iIndex] = iConfigID;
+        LoggerLib.Info("展示成就 " + string.Join(",", kList));
     }
 }
 
@@ -117,6 +123,7 @@ public static class AssetItemsHelper
             kList.Add(kItem);
         }
         kItem.Count += iCount;
+        LoggerLib.Info($"{Config_AssetItem.Instance.Get(iConfigID)?.kName ?? iConfigID.ToString()} {kItem.Count}");
     }
 }
 
@@ -133,6 +140,11 @@ public static class SkillItemsHelper
         }
         LoggerLib.Error("找不到技能 " + iSkillLogicID);
         return null;
+    }
+
+    private static void logSkill(string kWhat, ST_ROLE_SKILL_ITEM kItem)
+    {
+        LoggerLib.Info($"{kWhat} {kItem.ConfigID} 等级{kItem.Level} 阶{kItem.Stage} 经验{kItem.Exp} 数量{kItem.Count}{(kItem.IsLock ? " 锁定" : "")}");
     }
 
     public static bool CheckIsSkillItemOwn(UserAsset kUserAsset, int iSkillConfigID)
@@ -170,19 +182,23 @@ public static class SkillItemsHelper
             if (kOwn.ConfigID == iSkillConfigID)
             {
                 kOwn.Count++;
+                logSkill("技能", kOwn);
                 return kOwn;
             }
         }
         var kItem = new ST_ROLE_SKILL_ITEM { LogicID = IDGenerater.NextID(), ConfigID = iSkillConfigID, Level = 1, Stage = 1, Count = 1 };
         kUserAsset.m_kRoleDetailedData.SkillItemList.Add(kItem);
+        logSkill("新技能", kItem);
         return kItem;
     }
 
     public static void ExcuteUpdateSkillItemExp(UserAsset kUserAsset, long iSkillLogicID, int iExp)
     {
         ST_ROLE_SKILL_ITEM kItem = find(kUserAsset, iSkillLogicID);
-        if (kItem != null)
-            kItem.Exp += iExp;
+        if (kItem == null)
+            return;
+        kItem.Exp += iExp;
+        logSkill("技能经验", kItem);
     }
 
     public static void ExcuteUpdateSkillItemLevel(UserAsset kUserAsset, long iSkillLogicID)
@@ -191,6 +207,7 @@ public static class SkillItemsHelper
         if (kItem == null)
             return;
         kItem.Level++;
+        logSkill("技能升级", kItem);
         EventLib.Broadcast(SkillItemsHelper_Event.SkillLevelUp, iSkillLogicID);
     }
 
@@ -200,6 +217,7 @@ public static class SkillItemsHelper
         if (kItem == null)
             return;
         kItem.Stage++;
+        logSkill("技能升阶", kItem);
         EventLib.Broadcast(SkillItemsHelper_Event.SkillStageUp, iSkillLogicID);
     }
 
@@ -212,6 +230,7 @@ public static class SkillItemsHelper
         if (kItem == null)
             return;
         kItem.Count -= iCount;
+        logSkill("技能分解", kItem);
         if (kItem.Count <= 0)
             kUserAsset.m_kRoleDetailedData.SkillItemList.Remove(kItem);
     }
@@ -222,7 +241,10 @@ public static class SkillItemsHelper
         {
             ST_ROLE_SKILL_ITEM kItem = find(kUserAsset, iSkillLogicID);
             if (kItem != null)
+            {
                 kUserAsset.m_kRoleDetailedData.SkillItemList.Remove(kItem);
+                logSkill("技能分解", kItem);
+            }
         }
         EventLib.Broadcast(SkillItemsHelper_Event.SkillResolve, kSkillLogicIDList.Count);
     }
@@ -230,8 +252,10 @@ public static class SkillItemsHelper
     public static void ExcuteLockSkillItem(UserAsset kUserAsset, long iSkillLogicID, bool bIsLock)
     {
         ST_ROLE_SKILL_ITEM kItem = find(kUserAsset, iSkillLogicID);
-        if (kItem != null)
-            kItem.IsLock = bIsLock;
+        if (kItem == null)
+            return;
+        kItem.IsLock = bIsLock;
+        logSkill("技能锁定", kItem);
     }
 }
 
@@ -246,5 +270,6 @@ public static class GuideHelper
     {
         if (!CheckIsCompleteGuide(kUserAsset, kGuideType))
             kUserAsset.m_kRoleDetailedData.CompleteGuideList.Add(kGuideType);
+        LoggerLib.Info("完成引导 " + kGuideType);
     }
 }
