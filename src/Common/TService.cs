@@ -15,6 +15,7 @@ namespace Common
         protected readonly TcpListener m_kListener;
         private readonly Func<string, bool> m_kCanConnectFunc;
         protected readonly Dictionary<long, AChannel> m_kChannels = new Dictionary<long, AChannel>();
+        private bool m_bDisposed;
 
         public TService()
         {
@@ -34,6 +35,12 @@ namespace Common
             while (true)
             {
                 TcpClient kClient = await m_kListener.AcceptTcpClientAsync();
+                // A connection taken just before Dispose is closed, not handed on.
+                if (m_bDisposed)
+                {
+                    kClient.Close();
+                    throw new ObjectDisposedException(nameof(TService));
+                }
                 string kAddress = ((IPEndPoint)kClient.Client.RemoteEndPoint).Address.ToString();
                 if (m_kCanConnectFunc != null && !m_kCanConnectFunc(kAddress))
                 {
@@ -81,6 +88,7 @@ namespace Common
 
         public override void Dispose()
         {
+            m_bDisposed = true;
             m_kListener?.Stop();
             foreach (AChannel kChannel in new List<AChannel>(m_kChannels.Values))
                 kChannel.Dispose();
