@@ -17,12 +17,12 @@ namespace Common
             HttpWebRequest request = (HttpWebRequest) WebRequest.Create(Url);
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
-            // ContentLength must equal the UTF-8 byte count, not the char count, or the write
-            // fails for non-ASCII text.
+            // ContentLength must equal the UTF-8 byte count, not the char count, and the writer
+            // adds no byte order mark, or the write fails.
             request.ContentLength = Encoding.UTF8.GetByteCount(postDataStr);
             request.CookieContainer = cookie;
             Stream myRequestStream = request.GetRequestStream();
-            StreamWriter myStreamWriter = new StreamWriter(myRequestStream, Encoding.GetEncoding("utf-8"));
+            StreamWriter myStreamWriter = new StreamWriter(myRequestStream, new UTF8Encoding(false));
             myStreamWriter.Write(postDataStr);
             myStreamWriter.Close();
 

@@ -10,8 +10,8 @@ namespace Common
     public static class StringHelper
     {
         /// <summary>
-        /// Falls back to the folder ending at "/Server" in the base path; the returned path is not
-        /// checked to exist.
+        /// Falls back to the folder ending at "/Server" in the base path, where there is one; the
+        /// returned path is not checked to exist.
         /// </summary>
         public static string ParserServerConfigFilePath(string kFileName)
         {
@@ -20,10 +20,8 @@ namespace Common
 
             //先检查output目录下是否有这个文件，没有的话就向上找，
             string sPath = sAppPath + "/" + kFileName;
-            if (!File.Exists(sPath))
+            if (!File.Exists(sPath) && sAppPath.Contains("/Server"))
             {
-                // If "/Server" is absent, IndexOf gives -1 and iPos becomes 6, cutting the path to
-                // its first six characters.
                 int iPos = sAppPath.IndexOf("/Server");
                 iPos += "/Server".Length;
                 sPath = sAppPath.Substring(0, iPos) + "/" + kFileName;
