@@ -33,13 +33,17 @@ namespace ILRuntime.Runtime.Intepreter
 
 namespace ILRuntime.Runtime.Enviorment
 {
+    /// <summary>
+    /// Here the scripts run directly, so a registration is only logged.
+    /// </summary>
     public class DelegateManager
     {
-        public void RegisterMethodDelegate<T1>() { }
-        public void RegisterMethodDelegate<T1, T2>() { }
-        public void RegisterFunctionDelegate<TResult>() { }
-        public void RegisterFunctionDelegate<T1, TResult>() { }
-        public void RegisterFunctionDelegate<T1, T2, TResult>() { }
+        private static void log(string kKind, params Type[] kTypes) => Console.WriteLine($"script host: {kKind}<{string.Join(", ", Array.ConvertAll(kTypes, t => t.Name))}>");
+        public void RegisterMethodDelegate<T1>() => log("Action", typeof(T1));
+        public void RegisterMethodDelegate<T1, T2>() => log("Action", typeof(T1), typeof(T2));
+        public void RegisterFunctionDelegate<TResult>() => log("Func", typeof(TResult));
+        public void RegisterFunctionDelegate<T1, TResult>() => log("Func", typeof(T1), typeof(TResult));
+        public void RegisterFunctionDelegate<T1, T2, TResult>() => log("Func", typeof(T1), typeof(T2), typeof(TResult));
     }
 
     public class AppDomain
