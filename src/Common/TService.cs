@@ -28,8 +28,6 @@ namespace Common
             m_kListener.Start();
         }
 
-        public IPEndPoint LocalEndPoint => (IPEndPoint)m_kListener.LocalEndpoint;
-
         public override async Task<AChannel> AcceptChannel()
         {
             while (true)

@@ -243,26 +243,14 @@ public class GameServerStandIn
                 break;
             }
             case 1205:
-            {
-                var kRlt = new MG_CG_RLT_SCORE_RACE_RANK();
-                kRlt.RoleInfoList.Add(m_kRoles.Values);
-                send(kSession, AppType.AT_GameServer, 1206, kRlt);
+                send(kSession, AppType.AT_GameServer, 1206, withRoles(new MG_CG_RLT_SCORE_RACE_RANK(), m => m.RoleInfoList));
                 break;
-            }
             case 1232:
-            {
-                var kRlt = new MG_CG_RLT_WINNINGSTREAK_RANK();
-                kRlt.RoleInfoList.Add(m_kRoles.Values);
-                send(kSession, AppType.AT_GameServer, 1234, kRlt);
+                send(kSession, AppType.AT_GameServer, 1234, withRoles(new MG_CG_RLT_WINNINGSTREAK_RANK(), m => m.RoleInfoList));
                 break;
-            }
             case 1233:
-            {
-                var kRlt = new MG_CG_RLT_WINFIRST_RANK();
-                kRlt.RoleInfoList.Add(m_kRoles.Values);
-                send(kSession, AppType.AT_GameServer, 1235, kRlt);
+                send(kSession, AppType.AT_GameServer, 1235, withRoles(new MG_CG_RLT_WINFIRST_RANK(), m => m.RoleInfoList));
                 break;
-            }
             case 1166:
                 if (m_kMatching.ContainsKey(iRoleID))
                 {
@@ -280,6 +268,15 @@ public class GameServerStandIn
                 Console.WriteLine($"game: unknown opcode {iOpCode}");
                 break;
         }
+    }
+
+    /// <summary>
+    /// A rank reply lists every role; the client sorts them.
+    /// </summary>
+    private T withRoles<T>(T kMessage, Func<T, Google.Protobuf.Collections.RepeatedField<DB_ROLE_INFO>> kList) where T : IMessage
+    {
+        kList(kMessage).Add(m_kRoles.Values);
+        return kMessage;
     }
 
     /// <summary>
