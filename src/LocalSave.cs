@@ -6,8 +6,8 @@ using System.Threading;
 public class LocalSave
 {
     private static LocalSave _instance = new LocalSave();
-    private bool m_bThreadSave = false;
-    private bool m_bQuit = false;
+    private volatile bool m_bThreadSave = false;
+    private volatile bool m_bQuit = false;
 
     string m_kLocalPath = null;
     public SaveData m_kSaveData;
@@ -98,6 +98,8 @@ public class UserSetting : LocalSaveBase
 public class UserInfo : LocalSaveBase
 {
     public string m_UserName;
+    // Kept for this run only: the password is never written to the save file.
+    [NonSerialized]
     public string m_Password;
     public int m_iDefaultGatewayID = 1;
     public UserInfo()

@@ -236,12 +236,7 @@ public class NetManager
         {
             AutoGen.Client2GameServer_ReqHeartBeat_Sender kGameSender = new AutoGen.Client2GameServer_ReqHeartBeat_Sender();
             kGameSender.Send(NetworkACGameGateway.GetAutoConnectedSession());
-            // On the game path, the request time is recorded through a delayed call and not
-            // straight away as on the login path.
-            UtilsLib.InvokeDelay(() =>
-            {
-                m_iReqHeartBeatTime = Common.TimerManager.Instance.Tick;
-            }, null);
+            m_iReqHeartBeatTime = Common.TimerManager.Instance.Tick;
         }
     }
 

@@ -34,9 +34,7 @@ public static class ScoreRaceHelper
         }
         kUserAsset.m_kRoleDetailedData.ScoreRaceRecordItemList.Add(kRecord);
 
-        // Both operands are integers, so this division truncates before the value is converted to
-        // double. A gap of 399 gives 0, and a gap of 450 gives 1.
-        double dExpected = (kFightInstance.m_iEloScore - kUserAsset.m_kRoleDetailedData.ScoreRaceEloScroe) / 400;
+        double dExpected = (kFightInstance.m_iEloScore - kUserAsset.m_kRoleDetailedData.ScoreRaceEloScroe) / 400d;
         // This is the Elo expected score 1/(1+10^d). With d=0 the result is 0.5, so a config
         // iEloScore of 32 gives a change of 16.
         dExpected = 1d + System.Math.Pow(10d, dExpected);

@@ -286,8 +286,8 @@ public class UIMainRankList : UIBase
     }
 
     /// <summary>
-    /// One item per RoleID. A duplicate RoleID in a list reuses the first item, so only its last
-    /// SetBaseInfo call is shown.
+    /// One item per RoleID and per pooled object. A duplicate RoleID in a list keeps only the item
+    /// of its last row.
     /// </summary>
     private Dictionary<long, UISubRankList_Item> m_kUISubItemDic = new Dictionary<long, UISubRankList_Item>();
     private void OnActiveItem(GameObject go, int index)
@@ -311,8 +311,14 @@ public class UIMainRankList : UIBase
         // for the current type.
         DB_ROLE_INFO kRoleBaseInfo = kRoleList[index];
         UISubRankList_Item uiSubItem = null;
-        if (!m_kUISubItemDic.TryGetValue(kRoleBaseInfo.RoleID, out uiSubItem))
+        if (!m_kUISubItemDic.TryGetValue(kRoleBaseInfo.RoleID, out uiSubItem) || uiSubItem.m_kGameObject != go)
         {
+            // A pooled object rebound to this role ends the items still keyed to it or to the role.
+            foreach (var kPair in m_kUISubItemDic.Where(k => k.Value.m_kGameObject == go || k.Key == kRoleBaseInfo.RoleID).ToList())
+            {
+                kPair.Value.End();
+                m_kUISubItemDic.Remove(kPair.Key);
+            }
             uiSubItem = new UISubRankList_Item();
             uiSubItem.Creator(go);
             uiSubItem.Start(this);
@@ -330,8 +336,8 @@ public class UIMainRankList : UIBase
     {
         Config_PlayerCharacter_Object obj = Config_PlayerCharacter.Instance.Get(iCharatorID);
         m_kSpine_Charator.skeletonDataAsset = UIManager.Instance.GetSkeletonDataAsset(obj.kModel, "spineassets");
-        m_kSpine_Charator.Initialize(true);
         m_kSpine_Charator.initialSkinName = "default";
+        m_kSpine_Charator.Initialize(true);
     }
 
 }

@@ -23,6 +23,9 @@ public class LoginTests
     {
         Assert.True(Servers.InMain("newhero1"));
         Assert.Equal("newhero1", LocalSave.Instance.m_kSaveData.m_kUser.m_UserName);
+        string kSave = System.IO.Path.Combine(Client.SaveFolder, "localsave.txt");
+        Assert.True(Pump.Until(() => System.IO.File.ReadAllText(kSave).Contains("newhero1")));
+        Assert.DoesNotContain("secret1", System.IO.File.ReadAllText(kSave));
         Assert.Equal("newhero1", UserManager.Instance.m_kUserAsset.m_kRoleName);
         Assert.NotEqual(0, UserManager.Instance.m_kUserAsset.m_iRoleID);
         Assert.Equal(1, UserManager.Instance.m_kUserAsset.ScoreRaceRank);

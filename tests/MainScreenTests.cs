@@ -64,6 +64,16 @@ public class MainScreenTests
         Assert.True(ReferenceCollector.Of(Rows()[iOwn - 1]).Get("Image_Select").activeSelf);
         Assert.Equal(System.Math.Min((iOwn - 1) * 62.5f, Rows().Length * 62.5f - 125), GameObject.Find("ViewContent").transform.localPosition.y);
 
+        // Scrolling rebinds pooled rows to other roles: each row then shows and selects its new role.
+        GameObject[] kRows = Rows();
+        string[] kShown = kRows.Select(r => RowText(r, "Text_PlayerName")).ToArray();
+        VirtualList kList = GameObject.Find("ViewContent").GetComponent<VirtualList>();
+        kList.m_kActiveItem.Invoke(kRows[0], 2);
+        kList.m_kActiveItem.Invoke(kRows[2], 0);
+        Assert.Equal(new[] { kShown[2], kShown[1], kShown[0] }, kRows.Take(3).Select(r => RowText(r, "Text_PlayerName")));
+        ReferenceCollector.Of(kRows[0]).Get("Button_Item").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(new[] { true, false, false }, kRows.Take(3).Select(r => ReferenceCollector.Of(r).Get("Image_Select").activeSelf));
+
         Servers.Click("Button_Close");
         Assert.Null(GameObject.Find("ViewContent"));
     }

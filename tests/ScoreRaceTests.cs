@@ -9,10 +9,10 @@ public class ScoreRaceTests
     private static FightInstance Fight(int iElo) => new FightInstance(new ST_FIGHT_DATA { FightLogicID = 5, BattleID = 2, EloScore = iElo });
 
     [Theory]
-    [InlineData(1399, 16)]
-    [InlineData(1450, 29)]
-    [InlineData(601, 16)]
-    public void EloGapIsDividedAsIntegersBeforeTheExpectation(int iFightElo, int iChange)
+    [InlineData(1399, 29)]
+    [InlineData(1200, 24)]
+    [InlineData(601, 2)]
+    public void EloChangeFollowsTheExpectedScoreOfTheWholeGap(int iFightElo, int iChange)
     {
         UserAsset kUser = User(1000, 0);
         Assert.True(ScoreRaceHelper.ExcuteExitScoreRace(kUser, Fight(iFightElo), new FightRoleItem { m_iRank = 1 }, 1));
