@@ -14,6 +14,11 @@ using Xunit;
 
 public class HelperTests
 {
+    public class WithStatic
+    {
+        public static List<int> s_kShared = new List<int> { 1 };
+    }
+
     [Fact]
     public void StringHelperReadsCommandPairsConfigXmlAndChecksAccounts()
     {
@@ -49,6 +54,9 @@ public class HelperTests
         Assert.Equal("900150983cd24fb0d6963f7d28e17f72", MD5Helper.GetMD5HashFromFile(kPath));
         Assert.Null(MD5Helper.GetMD5HashFromFile(kPath + ".none"));
         Assert.Null(MD5Helper.GetMD5HashFromByte(null));
+        // A file that may be read but not written, even by root.
+        string kReadOnly = "/sys/devices/system/cpu/online";
+        Assert.Equal(MD5Helper.GetMD5HashFromString(File.ReadAllText(kReadOnly)), MD5Helper.GetMD5HashFromFile(kReadOnly));
     }
 
     [Fact]
@@ -69,9 +77,16 @@ public class HelperTests
 
         var kSave = new SaveData();
         kSave.m_kUser.m_UserName = "copy1";
+        kSave.m_kUserCache.m_kSelectedCharacterId.Add(3);
         SaveData kCopy = MiscHelper.DeepCopy(kSave);
         Assert.NotSame(kSave.m_kUser, kCopy.m_kUser);
         Assert.Equal("copy1", kCopy.m_kUser.m_UserName);
+        Assert.NotSame(kSave.m_kUserCache.m_kSelectedCharacterId, kCopy.m_kUserCache.m_kSelectedCharacterId);
+        Assert.Equal(new[] { 3 }, kCopy.m_kUserCache.m_kSelectedCharacterId);
+        Assert.Equal(new[] { "a", null }, MiscHelper.DeepCopy(new List<string> { "a", null }));
+        List<int> kShared = WithStatic.s_kShared;
+        MiscHelper.DeepCopy(new WithStatic());
+        Assert.Same(kShared, WithStatic.s_kShared);
 
         var kList = Enumerable.Range(0, 50).ToList();
         Assert.Equal(kList, MiscHelper.RandomSort(kList).OrderBy(i => i));
@@ -127,6 +142,18 @@ public class HelperTests
         long[] kIDs = Enumerable.Range(0, 3000).Select(i => IDGenerater.NextID()).ToArray();
         Assert.Equal(kIDs.OrderBy(i => i), kIDs);
         Assert.Equal(kIDs.Length, kIDs.Distinct().Count());
+        // A clock that steps back is refused until it has caught up.
+        FieldInfo kLast = typeof(IDGenerater).GetField("_lastTimestamp", BindingFlags.NonPublic | BindingFlags.Static);
+        object kBefore = kLast.GetValue(null);
+        kLast.SetValue(null, TimerManager.Instance.Tick + 60000);
+        try
+        {
+            Assert.Throws<InvalidOperationException>(() => IDGenerater.NextID());
+        }
+        finally
+        {
+            kLast.SetValue(null, kBefore);
+        }
 
         PropertyInfo kIndex = typeof(IDGenerater).GetProperty("LogicIDIndex", BindingFlags.NonPublic | BindingFlags.Static);
         kIndex.SetValue(null, 9999997);

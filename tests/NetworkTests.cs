@@ -147,6 +147,31 @@ public class NetworkTests : IDisposable
     }
 
     [Fact]
+    public void HttpConnectionKeepsReceivingAfterTheFirstRequest()
+    {
+        Listen(NetworkProtocol.HTTP);
+        using var kRaw = new TcpClient();
+        kRaw.Connect(m_kEndPoint);
+        kRaw.GetStream().Write(Encoding.ASCII.GetBytes("GET /a HTTP/1.1\r\n\r\n"));
+        Assert.True(Pump.Until(() => m_kServerGot.Count == 1));
+        kRaw.GetStream().Write(Encoding.ASCII.GetBytes("GET /b HTTP/1.1\r\n\r\n"));
+        Assert.True(Pump.Until(() => m_kServerGot.Count == 2));
+        Assert.StartsWith("GET /b", Encoding.ASCII.GetString(m_kServerGot[1].Item2));
+    }
+
+    [Fact]
+    public void WebSocketClientDropsFragmentedAndMaskedFramesWhole()
+    {
+        var kBuffer = new Circularbuffer();
+        var kParser = new WebSocketClientPacketParser(kBuffer);
+        kBuffer.SendTo(new byte[] { 0x02, 2, 9, 9, 0x80, 1, 9, 0x82, 0x81, 1, 2, 3, 4, 9, 0x82, 2, 5, 6 });
+        Assert.True(kParser.Parse());
+        Packet kPacket = kParser.GetPacket();
+        Assert.Equal(new byte[] { 5, 6 }, kPacket.Bytes.Take(kPacket.Length));
+        Assert.Equal(0, kBuffer.Count);
+    }
+
+    [Fact]
     public void SmallBigAndSplitFramesArriveWhole()
     {
         Listen(NetworkProtocol.TCP);

@@ -207,40 +207,45 @@ namespace Common
         {
             try
             {
-                if (this.Id == 0)
+                // Reads go on until the channel is disposed or the peer closes, so a request that
+                // comes in pieces, or a second one on the same connection, is received too.
+                while (true)
                 {
-                    return;
-                }
-
-                int size = recvBuffer.ChunkSize - recvBuffer.LastIndex;
-                int n = await tcpClient.GetStream().ReadAsync(recvBuffer.Last, recvBuffer.LastIndex, size);
-                // A read of 0 bytes means the peer closed the connection.
-                if (n == 0)
-                {
-                    this.OnError(this, SocketError.NetworkReset);
-                    return;
-                }
-
-                recvBuffer.LastIndex += n;
-                if (recvBuffer.LastIndex == recvBuffer.ChunkSize)
-                {
-                    recvBuffer.AddLast();
-                    recvBuffer.LastIndex = 0;
-                }
-
-                // Parsing happens here only when a Recv call is waiting. Otherwise the bytes stay
-                // buffered until the next Recv parses them.
-                if (this.recvTcs != null)
-                {
-                    bool isOK = parser.Parse();
-                    if (isOK)
+                    if (this.Id == 0)
                     {
-                        var message = parser.GetPacket();
-                        var tcs = this.recvTcs;
-                        // The field is cleared before SetResult, so a continuation that calls Recv
-                        // again can install a fresh source.
-                        this.recvTcs = null;
-                        tcs.SetResult(message);
+                        return;
+                    }
+
+                    int size = recvBuffer.ChunkSize - recvBuffer.LastIndex;
+                    int n = await tcpClient.GetStream().ReadAsync(recvBuffer.Last, recvBuffer.LastIndex, size);
+                    // A read of 0 bytes means the peer closed the connection.
+                    if (n == 0)
+                    {
+                        this.OnError(this, SocketError.NetworkReset);
+                        return;
+                    }
+
+                    recvBuffer.LastIndex += n;
+                    if (recvBuffer.LastIndex == recvBuffer.ChunkSize)
+                    {
+                        recvBuffer.AddLast();
+                        recvBuffer.LastIndex = 0;
+                    }
+
+                    // Parsing happens here only when a Recv call is waiting. Otherwise the bytes stay
+                    // buffered until the next Recv parses them.
+                    if (this.recvTcs != null)
+                    {
+                        bool isOK = parser.Parse();
+                        if (isOK)
+                        {
+                            var message = parser.GetPacket();
+                            var tcs = this.recvTcs;
+                            // The field is cleared before SetResult, so a continuation that calls Recv
+                            // again can install a fresh source.
+                            this.recvTcs = null;
+                            tcs.SetResult(message);
+                        }
                     }
                 }
             }
@@ -250,7 +255,8 @@ namespace Common
             }
             catch (IOException)
             {
-                return;
+                // A reset by the peer closes the channel as a close does.
+                this.OnError(this, SocketError.NetworkReset);
             }
             catch (Exception e)
             {

@@ -82,7 +82,7 @@ namespace Common
             lock (_lock) {
                 var timestamp = TimeGen();
                 if (timestamp < _lastTimestamp) {
-                    LoggerLib.Error("clock is moving backwards.  Rejecting requests until " + _lastTimestamp);
+                    throw new InvalidOperationException("clock is moving backwards.  Rejecting requests until " + _lastTimestamp);
                 }
 
                 if (_lastTimestamp == timestamp) {

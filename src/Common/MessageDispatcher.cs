@@ -24,7 +24,7 @@ namespace Common
         {
             m_kSourceAppType = kSourceAppType;
             m_kTargetAppType = kTargetAppType;
-            if (Int16.MaxValue <= iMessgeID)
+            if (Int16.MaxValue < iMessgeID)
             {
                 LoggerLib.Error(this, "Error!");
             }

@@ -112,20 +112,31 @@ namespace Common
         // 深拷贝
         public static T DeepCopy<T>(T obj)
         {
-            // A null obj throws here, and a null field value does the same in the recursive call.
-            if (obj is string || obj.GetType().IsValueType) return obj;
+            // A null obj or field value is returned as it is.
+            if (obj == null || obj is string || obj.GetType().IsValueType) return obj;
 
-            // Requires a public parameterless constructor; static fields are also reassigned,
-            // which affects all instances.
+            // An array is copied element by element.
+            if (obj is Array kArray)
+            {
+                Array kCopy = (Array) kArray.Clone();
+                for (int i = 0; i < kCopy.Length; i++)
+                {
+                    kCopy.SetValue(DeepCopy(kArray.GetValue(i)), i);
+                }
+                return (T) (object) kCopy;
+            }
+
+            // Requires a public parameterless constructor; static fields are shared and left as
+            // they are.
             object retval = Activator.CreateInstance(obj.GetType());
             FieldInfo[] fields = obj.GetType()
-                .GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
+                .GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             foreach (FieldInfo field in fields)
             {
                 try
                 {
-                    // Arrays and other types without a parameterless constructor fail here; that
-                    // field is logged and left default.
+                    // Types without a parameterless constructor fail here; that field is logged and
+                    // left default.
                     field.SetValue(retval, DeepCopy(field.GetValue(obj)));
                 }
                 catch (Exception ex)

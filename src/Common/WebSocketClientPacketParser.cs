@@ -31,6 +31,9 @@ namespace Common
         private UInt16 payload_len_ex;
 		private ParserState state;
 		private bool isOK;
+		// A refused frame is read whole and dropped; a masked one has 4 key bytes before its payload.
+		private bool drop;
+		private int maskSize;
 
 		private Packet packet = new Packet(Int16.MaxValue);
 		
@@ -67,17 +70,17 @@ namespace Common
                         if (!fin)
                         {
                             LoggerLib.Error("Server provides for message framing in data transfer");
-                            finish = true;
-                            break;
                         }
 						
 						bool isMask = (this.packet.Bytes[1] & 0b10000000) == 0b10000000;
 						if (isMask)
 						{
 							LoggerLib.Error("Server msg have mask");
-							finish = true;
-							break;
 						}
+						// A fragment, the continuations that follow it (opcode 0) and a masked frame are
+						// dropped, so the next frame is read from its own head.
+						this.drop = !fin || isMask || (this.packet.Bytes[0] & 0b1111) == 0;
+						this.maskSize = isMask ? 4 : 0;
 
 						this.payload_len = this.packet.Bytes[1] & 0b1111111;
 						if (0 > this.payload_len)
@@ -161,6 +164,8 @@ namespace Common
                         this.state = ParserState.PacketBody;
                         break;
 					case ParserState.PacketBody:
+						this.payload_len += this.maskSize;
+						this.maskSize = 0;
 						if (this.buffer.Count < this.payload_len)
 						{
 							finish = true;
@@ -174,9 +179,9 @@ namespace Common
 
                             this.buffer.RecvFrom(this.packet.Bytes, this.payload_len);
                             this.packet.Length = this.payload_len;
-							this.isOK = true;
+							this.isOK = !this.drop;
 							this.state = ParserState.PacketSize;
-							finish = true;
+							finish = this.isOK;
 							break;
 						}
 						break;
