@@ -278,6 +278,12 @@ public class UIMainRankList : UIBase
         Common.EventLib.RemoveListener<RepeatedField<DB_ROLE_INFO>>(UIMainRankList_Event.RltScoreRaceRank, onEventScoreRaceRankCallback);
         Common.EventLib.RemoveListener<RepeatedField<DB_ROLE_INFO>>(UIMainRankList_Event.RltWinningStreakRank, onEventWinningStreakRankCallback);
         Common.EventLib.RemoveListener<RepeatedField<DB_ROLE_INFO>>(UIMainRankList_Event.RltWinFirstRank, onEventWinFirstRankCallback);
+        // The row items go with the screen, so their select listeners do not outlive its objects.
+        foreach (var ui in m_kUISubItemDic)
+        {
+            ui.Value.End();
+        }
+        m_kUISubItemDic.Clear();
         base.End();
     }
     private void onClickButtonReturn()
