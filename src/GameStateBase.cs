@@ -29,15 +29,15 @@ public class GameStateBase
 
     public virtual void Start()
     {
-        LoggerLib.Error("Logic Error",36, "D:\\HeroPost\\Client\\Assets\\Script\\Hotfix\\GameState\\GameStateBase.cs",nameof(Start));
+        LoggerLib.Error("Logic Error");
     }
     public virtual void Update(float dt)
     {
-        LoggerLib.Error("Logic Error",41, "D:\\HeroPost\\Client\\Assets\\Script\\Hotfix\\GameState\\GameStateBase.cs", nameof(Update));
+        LoggerLib.Error("Logic Error");
     }
     public virtual void End()
     {
-        LoggerLib.Error("Logic Error",46, "D:\\HeroPost\\Client\\Assets\\Script\\Hotfix\\GameState\\GameStateBase.cs", nameof(End));
+        LoggerLib.Error("Logic Error");
     }
 
 
@@ -48,62 +48,62 @@ public class GameStateBase
     {
         // The message handlers are meant to be overridden only by states that take fight messages.
         // On any other state an arriving message is just logged.
-        LoggerLib.Error("Logic Error",52, "D:\\HeroPost\\Client\\Assets\\Script\\Hotfix\\GameState\\GameStateBase.cs", nameof(NotifyEnterNextFightState));
+        LoggerLib.Error("Logic Error");
     }
     /// <summary>
     /// 消息-通知更新商店列表
     /// </summary>
     public virtual void NotifyUpdateShopList(MG_CG_NOTIFY_UPDATE_SHOP_LIST kMessage)
     {
-        LoggerLib.Error("Logic Error",57, "D:\\HeroPost\\Client\\Assets\\Script\\Hotfix\\GameState\\GameStateBase.cs", nameof(NotifyUpdateShopList));
+        LoggerLib.Error("Logic Error");
     }
     /// <summary>
     /// 消息-通知提升经验
     /// </summary>
     public virtual void NotifyEnhanceExp(MG_CG_NOTIFY_ENHANCE_ROLE_EXP kMessage)
     {
-        LoggerLib.Error("Logic Error",62, "D:\\HeroPost\\Client\\Assets\\Script\\Hotfix\\GameState\\GameStateBase.cs", nameof(NotifyEnhanceExp));
+        LoggerLib.Error("Logic Error");
     }
     /// <summary>
     /// 消息-通知支付技能道具
     /// </summary>
     public virtual void NotifyPaySkillItem(MG_CG_NOTIFY_PAY_SKILL_ITEM kMessage)
     {
-        LoggerLib.Error("Logic Error",67, "D:\\HeroPost\\Client\\Assets\\Script\\Hotfix\\GameState\\GameStateBase.cs", nameof(NotifyPaySkillItem));
+        LoggerLib.Error("Logic Error");
     }
     /// <summary>
     /// 消息-通知更新技能道具位置
     /// </summary>
     public virtual void NotifyUpdateSkillPos(MG_CG_NOTIFY_UPDATE_SKILL_POS kMessage)
     {
-        LoggerLib.Error("Logic Error",72, "D:\\HeroPost\\Client\\Assets\\Script\\Hotfix\\GameState\\GameStateBase.cs", nameof(NotifyUpdateSkillPos));
+        LoggerLib.Error("Logic Error");
     }
     /// <summary>
     /// 消息-通知出售技能
     /// </summary>
     public virtual void NotifySellSkill(MG_CG_NOTIFY_SELL_SKILL kMessage)
     {
-        LoggerLib.Error("Logic Error",77, "D:\\HeroPost\\Client\\Assets\\Script\\Hotfix\\GameState\\GameStateBase.cs", nameof(NotifySellSkill));
+        LoggerLib.Error("Logic Error");
     }
     /// <summary>
     /// 消息-通知开关锁定商店
     /// </summary>
     public virtual void NotifySwitchLockShop(MG_CG_NOTIFY_SWITCH_LOCK_SHOP kMessage)
     {
-        LoggerLib.Error("Logic Error",82, "D:\\HeroPost\\Client\\Assets\\Script\\Hotfix\\GameState\\GameStateBase.cs", nameof(NotifySwitchLockShop));
+        LoggerLib.Error("Logic Error");
     }
     /// <summary>
     /// 消息-用户退出战斗通知
     /// </summary>
     public virtual void NotifyUserExitFight(MG_CG_NOTIFY_USER_EXIT_FIGHT kMessage)
     {
-        LoggerLib.Error("Logic Error",87, "D:\\HeroPost\\Client\\Assets\\Script\\Hotfix\\GameState\\GameStateBase.cs", nameof(NotifyUserExitFight));
+        LoggerLib.Error("Logic Error");
     }
     /// <summary>
     /// 消息-通知暂停战斗
     /// </summary>
     public virtual void NotifyUserPauseFight(MG_CG_RLT_PAUSE_FIGHT kMessage)
     {
-        LoggerLib.Error("Logic Error",92, "D:\\HeroPost\\Client\\Assets\\Script\\Hotfix\\GameState\\GameStateBase.cs", nameof(NotifyUserPauseFight));
+        LoggerLib.Error("Logic Error");
     }
 }

@@ -35,7 +35,7 @@ namespace AutoGen
             // state never receives a null message.
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0xe8, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -61,7 +61,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_NOTIFY_PAY_SKILL_ITEM.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0xfb, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -86,7 +86,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_NOTIFY_UPDATE_SKILL_POS.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 270, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -111,7 +111,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_NOTIFY_SELL_SKILL.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x121, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -136,7 +136,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_NOTIFY_SWITCH_LOCK_SHOP.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x134, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -162,7 +162,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_RLT_PAUSE_FIGHT.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x170, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -188,7 +188,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_RLT_RECONNECT_FIGHT.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x7e, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -217,7 +217,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_RLT_MATCHING_FIGHT.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x91, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -258,7 +258,7 @@ namespace AutoGen
             // state is left unchanged.
             if (FightManager.Instance.m_kFightInstance == null)
             {
-                LoggerLib.Error("找不到战斗实例", 0xcb, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\GameServer2ClientMessageHandler.cs", "run");
+                LoggerLib.Error("找不到战斗实例");
             }
             else
             {
@@ -299,7 +299,7 @@ namespace AutoGen
             // A notice that arrives with no fight instance is logged and ignored.
             if (FightManager.Instance.m_kFightInstance == null)
             {
-                LoggerLib.Error("找不到战斗实例", 0xde, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\GameServer2ClientMessageHandler.cs", "run");
+                LoggerLib.Error("找不到战斗实例");
             }
             else
             {
@@ -333,7 +333,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_NOTIFY_USER_EXIT_FIGHT.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x147, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -365,7 +365,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_NOTIFY_FIGHT_RE_START.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x183, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -392,7 +392,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_RLT_FIGHT_RECORD.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x196, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -427,7 +427,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_RLT_CHANGE_ROLE_NAME.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x1a9, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -452,7 +452,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_RLT_CHANGE_CHARACTER_ID.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x1bc, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -477,7 +477,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_RLT_CHANGE_CHARACTER_HEADICON_ID.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x1cf, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -502,7 +502,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_RLT_CHANGE_CHARACTER_FRAME_ID.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x1e2, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -528,7 +528,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_RLT_CHANGE_SHOWACHIEVE_ID.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x1f5, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -554,7 +554,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_RLT_COMPLETE_GUIDE.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x208, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -589,7 +589,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_RLT_AUTO_LINEUP.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x21b, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -615,7 +615,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_RLT_AUTO_OPEN_REPORT.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x22e, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -641,7 +641,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_RLT_SCORE_RACE_RANK.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x254, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -666,7 +666,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_RLT_WINNINGSTREAK_RANK.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x267, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -691,7 +691,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_RLT_WINFIRST_RANK.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x27a, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -717,7 +717,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_RLT_UPDATE_SKILL_EXP.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x28d, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
@@ -741,7 +741,7 @@ namespace AutoGen
             this.m_kMessage = MG_CG_RLT_UPDATE_SKILL_LEVEL.Parser.ParseFrom(messageBytes, offset, count);
             if (this.m_kMessage == null)
             {
-                LoggerLib.Error("Logic Error!", 0x2a0, @"D:\HeroPost\Client\Assets\Script\Hotfix\Net\MessageCode\Client\GameServer2ClientMessageHandler.cs", "OnReceive");
+                LoggerLib.Error("Logic Error!");
             }
             else
             {
