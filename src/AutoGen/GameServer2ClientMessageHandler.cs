@@ -10,7 +10,7 @@ namespace AutoGen
     /// handler classes below all follow the same pattern: OnReceive parses the payload into
     /// m_kMessage, and run then reads that field.
     /// </summary>
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x47d)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1149)]
     public class GameServer2Client_NotifyEnhanceExp : IMessageHandler
     {
         /// <summary>
@@ -44,7 +44,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x48a)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1162)]
     public class GameServer2Client_NotifyPaySkillItem : IMessageHandler
     {
         private MG_CG_NOTIFY_PAY_SKILL_ITEM m_kMessage = new MG_CG_NOTIFY_PAY_SKILL_ITEM();
@@ -70,7 +70,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x48b)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1163)]
     public class GameServer2Client_NotifyUpdateSkillPos : IMessageHandler
     {
         private MG_CG_NOTIFY_UPDATE_SKILL_POS m_kMessage = new MG_CG_NOTIFY_UPDATE_SKILL_POS();
@@ -95,7 +95,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x48c)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1164)]
     public class GameServer2Client_NotifySellSkill : IMessageHandler
     {
         private MG_CG_NOTIFY_SELL_SKILL m_kMessage = new MG_CG_NOTIFY_SELL_SKILL();
@@ -120,7 +120,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x481)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1153)]
     public class GameServer2Client_NotifySwitchLockShop : IMessageHandler
     {
         private MG_CG_NOTIFY_SWITCH_LOCK_SHOP m_kMessage = new MG_CG_NOTIFY_SWITCH_LOCK_SHOP();
@@ -145,7 +145,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4cf)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1231)]
     public class GameServer2Client_RltPauseFight : IMessageHandler
     {
         private MG_CG_RLT_PAUSE_FIGHT m_kMessage = new MG_CG_RLT_PAUSE_FIGHT();
@@ -171,7 +171,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4ac)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1196)]
     public class GameServer2Client_RltReconnectFight : IMessageHandler
     {
         private MG_CG_RLT_RECONNECT_FIGHT m_kMessage = new MG_CG_RLT_RECONNECT_FIGHT();
@@ -197,7 +197,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x490)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1168)]
     public class GameServer2Client_RltMatchingFight : IMessageHandler
     {
         private MG_CG_RLT_MATCHING_FIGHT m_kMessage = new MG_CG_RLT_MATCHING_FIGHT();
@@ -229,7 +229,7 @@ namespace AutoGen
     /// <summary>
     /// This message has no payload. OnReceive never parses the bytes and calls run directly.
     /// </summary>
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x491)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1169)]
     public class GameServer2Client_RltCancelMatchingFight : IMessageHandler
     {
         private void run(ASession kSession)
@@ -249,7 +249,7 @@ namespace AutoGen
     /// <summary>
     /// This reply to our own exit request has no payload. It runs the full local exit sequence.
     /// </summary>
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x492)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1170)]
     public class GameServer2Client_RltExitFight : IMessageHandler
     {
         private void run(ASession kSession)
@@ -291,7 +291,7 @@ namespace AutoGen
     /// Like the exit reply, this notice has no payload. Here the user asset is updated and the game
     /// state is ended, but no exit notice is passed to the fight instance.
     /// </summary>
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x493)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1171)]
     public class GameServer2Client_NotifyExitFight : IMessageHandler
     {
         private void run(ASession kSession)
@@ -318,7 +318,7 @@ namespace AutoGen
     /// This handler is for other players leaving the fight. The parsed notice goes to the current
     /// game state, not directly to the fight instance.
     /// </summary>
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x495)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1173)]
     public class GameServer2Client_NotifyUserExitFight : IMessageHandler
     {
         private MG_CG_NOTIFY_USER_EXIT_FIGHT m_kMessage = new MG_CG_NOTIFY_USER_EXIT_FIGHT();
@@ -342,7 +342,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x494)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1172)]
     public class GameServer2Client_NotifyFightReStart : IMessageHandler
     {
         private MG_CG_NOTIFY_FIGHT_RE_START m_kMessage = new MG_CG_NOTIFY_FIGHT_RE_START();
@@ -374,7 +374,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x49c)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1180)]
     public class GameServer2Client_RltFightRecord : IMessageHandler
     {
         private MG_CG_RLT_FIGHT_RECORD m_kMessage = new MG_CG_RLT_FIGHT_RECORD();
@@ -401,7 +401,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4a3)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1187)]
     public class GameServer2Client_RltChangeRoleName : IMessageHandler
     {
         private MG_CG_RLT_CHANGE_ROLE_NAME m_kMessage = new MG_CG_RLT_CHANGE_ROLE_NAME();
@@ -436,7 +436,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4a4)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1188)]
     public class GameServer2Client_RltChangeCharacterID : IMessageHandler
     {
         private MG_CG_RLT_CHANGE_CHARACTER_ID m_kMessage = new MG_CG_RLT_CHANGE_CHARACTER_ID();
@@ -461,7 +461,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4a9)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1193)]
     public class GameServer2Client_RltChangeCharacterHeadIconID : IMessageHandler
     {
         private MG_CG_RLT_CHANGE_CHARACTER_HEADICON_ID m_kMessage = new MG_CG_RLT_CHANGE_CHARACTER_HEADICON_ID();
@@ -486,7 +486,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4aa)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1194)]
     public class GameServer2Client_RltChangeCharacterFrameID : IMessageHandler
     {
         private MG_CG_RLT_CHANGE_CHARACTER_FRAME_ID m_kMessage = new MG_CG_RLT_CHANGE_CHARACTER_FRAME_ID();
@@ -511,7 +511,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4d5)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1237)]
     public class GameServer2Client_RltChangeShowAchieveID : IMessageHandler
     {
         private MG_CG_RLT_CHANGE_SHOWACHIEVE_ID m_kMessage = new MG_CG_RLT_CHANGE_SHOWACHIEVE_ID();
@@ -537,7 +537,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4ae)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1198)]
     public class GameServer2Client_RltCompleteGuide : IMessageHandler
     {
         private MG_CG_RLT_COMPLETE_GUIDE m_kMessage = new MG_CG_RLT_COMPLETE_GUIDE();
@@ -563,7 +563,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4b1)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1201)]
     public class GameServer2Client_RltAutoLineUp : IMessageHandler
     {
         private MG_CG_RLT_AUTO_LINEUP m_kMessage = new MG_CG_RLT_AUTO_LINEUP();
@@ -598,7 +598,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4b2)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1202)]
     public class GameServer2Client_RltAutoOpenReport : IMessageHandler
     {
         private MG_CG_RLT_AUTO_OPEN_REPORT m_kMessage = new MG_CG_RLT_AUTO_OPEN_REPORT();
@@ -624,7 +624,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4b6)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1206)]
     public class GameServer2Client_RltScoreRaceRank : IMessageHandler
     {
         private MG_CG_RLT_SCORE_RACE_RANK m_kMessage = new MG_CG_RLT_SCORE_RACE_RANK();
@@ -650,7 +650,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4d2)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1234)]
     public class GameServer2Client_RltWinningStreakRank : IMessageHandler
     {
         private MG_CG_RLT_WINNINGSTREAK_RANK m_kMessage = new MG_CG_RLT_WINNINGSTREAK_RANK();
@@ -675,7 +675,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4d3)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1235)]
     public class GameServer2Client_RltWinFirstRank : IMessageHandler
     {
         private MG_CG_RLT_WINFIRST_RANK m_kMessage = new MG_CG_RLT_WINFIRST_RANK();
@@ -700,7 +700,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4bc)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1212)]
     public class GameServer2Client_RltUpdateSkillExp : IMessageHandler
     {
         private MG_CG_RLT_UPDATE_SKILL_EXP m_kMessage = new MG_CG_RLT_UPDATE_SKILL_EXP();
@@ -726,7 +726,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4c7)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1223)]
     public class GameServer2Client_RltUpdateSkillLevel : IMessageHandler
     {
         private MG_CG_RLT_UPDATE_SKILL_LEVEL m_kMessage = new MG_CG_RLT_UPDATE_SKILL_LEVEL();
@@ -750,7 +750,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x475)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1141)]
     public class GameServer2Client_NotifyGameServerError : IMessageHandler
     {
         private MG_CG_NOTIFY_GAME_SERVER_ERROR m_kMessage = new MG_CG_NOTIFY_GAME_SERVER_ERROR();
@@ -774,7 +774,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0xa)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 10)]
     public class GameServer2Client_RltLogin : IMessageHandler
     {
         private MG_CG_RLT_LOGIN m_kMessage = new MG_CG_RLT_LOGIN();
@@ -800,7 +800,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x46c)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1132)]
     public class GameServer2Client_RltHeartBeat : IMessageHandler
     {
         private MG_CG_RLT_HEART_BEAT m_kMessage = new MG_CG_RLT_HEART_BEAT();
@@ -826,7 +826,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x473)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1139)]
     public class GameServer2Client_RltCreatorRole : IMessageHandler
     {
         private MG_CG_RLT_CREATOR_ROLE m_kMessage = new MG_CG_RLT_CREATOR_ROLE();
@@ -850,7 +850,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4b4)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1204)]
     public class GameServer2Client_RltReConnect : IMessageHandler
     {
         private MG_CG_RLT_RECONNECT m_kMessage = new MG_CG_RLT_RECONNECT();
@@ -874,7 +874,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x474)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1140)]
     public class GameServer2Client_NotifyRoleAsset : IMessageHandler
     {
         private MG_CG_NOTIFY_ROLE_ASSET m_kMessage = new MG_CG_NOTIFY_ROLE_ASSET();
@@ -903,7 +903,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x482)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1154)]
     public class GameServer2Client_NotifyFightStart : IMessageHandler
     {
         private MG_CG_NOTIFY_FIGHT_START m_kMessage = new MG_CG_NOTIFY_FIGHT_START();
@@ -928,7 +928,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x484)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1156)]
     public class GameServer2Client_NotifyEnterNextFightState : IMessageHandler
     {
         private MG_CG_NOTIFY_NEXT_FIGHT_STATE m_kMessage = new MG_CG_NOTIFY_NEXT_FIGHT_STATE();
@@ -952,7 +952,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x489)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1161)]
     public class GameServer2Client_NotifyUpdateShopList : IMessageHandler
     {
         private MG_CG_NOTIFY_UPDATE_SHOP_LIST m_kMessage = new MG_CG_NOTIFY_UPDATE_SHOP_LIST();
@@ -976,7 +976,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4c1)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1217)]
     public class GameServer2Client_RltChangeAutoResolveLotterySkill : IMessageHandler
     {
         private MG_CG_RLT_CHANGE_AUTO_RESOLVE_LOTTERY_SKILL m_kMessage = new MG_CG_RLT_CHANGE_AUTO_RESOLVE_LOTTERY_SKILL();
@@ -1000,7 +1000,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4bd)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1213)]
     public class GameServer2Client_RltUpdateSKillStage : IMessageHandler
     {
         private MG_CG_RLT_UPDATE_SKILL_STAGE m_kMessage = new MG_CG_RLT_UPDATE_SKILL_STAGE();
@@ -1024,7 +1024,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4be)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1214)]
     public class GameServer2Client_RltDecomposeSkill : IMessageHandler
     {
         private MG_CG_RLT_DECOMPOSE_SKILL m_kMessage = new MG_CG_RLT_DECOMPOSE_SKILL();
@@ -1048,7 +1048,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4c9)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1225)]
     public class GameServer2Client_RltResolveSkill : IMessageHandler
     {
         private MG_CG_RLT_RESOLVE_SKILL m_kMessage = new MG_CG_RLT_RESOLVE_SKILL();
@@ -1072,7 +1072,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4d7)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1239)]
     public class GameServer2Client_RltLockSkill : IMessageHandler
     {
         private MG_CG_RLT_LOCK_SKILL m_kMessage = new MG_CG_RLT_LOCK_SKILL();
@@ -1096,7 +1096,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4bf)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1215)]
     public class GameServer2Client_RltLotteryDrawSkill : IMessageHandler
     {
         private MG_CG_RLT_LOTTERY_DRAW_SKILL m_kMessage = new MG_CG_RLT_LOTTERY_DRAW_SKILL();
@@ -1126,7 +1126,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4c4)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1220)]
     public class GameServer2Client_RltBuyGold : IMessageHandler
     {
         private MG_CG_RLT_BUY_GOLD m_kMessage = new MG_CG_RLT_BUY_GOLD();
@@ -1151,7 +1151,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4c5)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1221)]
     public class GameServer2Client_RltBuyDiamond : IMessageHandler
     {
         private MG_CG_RLT_BUY_DIAMOND m_kMessage = new MG_CG_RLT_BUY_DIAMOND();
@@ -1175,7 +1175,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 0x4cb)]
+    [MessageHandler(AppType.AT_GameServer, AppType.AT_Client, 1227)]
     public class GameServer2Client_RltAcceptAchieveReward : IMessageHandler
     {
         private MG_CG_RLT_ACCEPT_ACHIEVE_REWARD m_kMessage = new MG_CG_RLT_ACCEPT_ACHIEVE_REWARD();

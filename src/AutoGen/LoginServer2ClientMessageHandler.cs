@@ -3,7 +3,7 @@ namespace AutoGen
     using Common;
     using Protocol;
 
-    [MessageHandler(AppType.AT_LoginServer, AppType.AT_Client, 0x45e)]
+    [MessageHandler(AppType.AT_LoginServer, AppType.AT_Client, 1118)]
     public class LoginServer2Client_NotifyLoginServerError : IMessageHandler
     {
         private MG_CL_NOTIFY_LOGIN_SERVER_ERROR m_kMessage = new MG_CL_NOTIFY_LOGIN_SERVER_ERROR();
@@ -27,7 +27,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_LoginServer, AppType.AT_Client, 0x43f)]
+    [MessageHandler(AppType.AT_LoginServer, AppType.AT_Client, 1087)]
     public class LoginServer2Client_RltConnect : IMessageHandler
     {
         private MG_CL_RLT_CONNECT m_kMessage = new MG_CL_RLT_CONNECT();
@@ -51,7 +51,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_LoginServer, AppType.AT_Client, 0x5)]
+    [MessageHandler(AppType.AT_LoginServer, AppType.AT_Client, 5)]
     public class LoginServer2Client_RltLogin : IMessageHandler
     {
         private MG_CL_RLT_LOGIN m_kMessage = new MG_CL_RLT_LOGIN();
@@ -75,7 +75,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_LoginServer, AppType.AT_Client, 0x466)]
+    [MessageHandler(AppType.AT_LoginServer, AppType.AT_Client, 1126)]
     public class LoginServer2Client_RltRegister : IMessageHandler
     {
         private MG_CL_RLT_REGISTER m_kMessage = new MG_CL_RLT_REGISTER();
@@ -99,7 +99,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_LoginServer, AppType.AT_Client, 0xd1)]
+    [MessageHandler(AppType.AT_LoginServer, AppType.AT_Client, 209)]
     public class LoginServer2Client_RltEnterGameServer : IMessageHandler
     {
         private MG_CL_RLT_ENTER_GAME_SERVER m_kMessage = new MG_CL_RLT_ENTER_GAME_SERVER();
@@ -123,7 +123,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_LoginServer, AppType.AT_Client, 0x434)]
+    [MessageHandler(AppType.AT_LoginServer, AppType.AT_Client, 1076)]
     public class LoginServer2Client_NotifyGameGatewayChange : IMessageHandler
     {
         private MG_CL_NOTIFY_GAME_GATEWAY_CHANGE m_kMessage = new MG_CL_NOTIFY_GAME_GATEWAY_CHANGE();
@@ -148,7 +148,7 @@ namespace AutoGen
         }
     }
 
-    [MessageHandler(AppType.AT_LoginServer, AppType.AT_Client, 0x46e)]
+    [MessageHandler(AppType.AT_LoginServer, AppType.AT_Client, 1134)]
     public class LoginServer2Client_RltHeartBeat : IMessageHandler
     {
         private MG_CL_RLT_HEART_BEAT m_kMessage = new MG_CL_RLT_HEART_BEAT();
