@@ -180,7 +180,7 @@ namespace AutoGen
         {
             // This handler changes no state itself. Whoever listens for the reconnect event
             // receives the parsed message as the only argument.
-            EventLib.Broadcast(GameManager_Event.GameServer2Client_RltReconnectFight, new object[] { this.m_kMessage });
+            EventLib.Broadcast(GameManager_Event.GameServer2Client_RltReconnectFight, this.m_kMessage);
         }
 
         public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
@@ -209,7 +209,7 @@ namespace AutoGen
             UserManager.Instance.m_kUserAsset.m_iMatchingBattleID = this.m_kMessage.BattleID;
             // The event carries no arguments. Listeners must read the battle ID from the user
             // asset.
-            EventLib.Broadcast(GameManager_Event.GameServer2Client_RltMatchingFight, new object[0]);
+            EventLib.Broadcast(GameManager_Event.GameServer2Client_RltMatchingFight);
         }
 
         public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
@@ -237,7 +237,7 @@ namespace AutoGen
             // Zero is the value that marks "not matching". It is reset here so a cancelled match
             // leaves no stale battle ID behind.
             UserManager.Instance.m_kUserAsset.m_iMatchingBattleID = 0L;
-            EventLib.Broadcast(GameManager_Event.GameServer2Client_RltCancelMatchingFight, new object[0]);
+            EventLib.Broadcast(GameManager_Event.GameServer2Client_RltCancelMatchingFight);
         }
 
         public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
@@ -352,7 +352,7 @@ namespace AutoGen
             // The state is switched to fight loading first, so the restart data reaches the new
             // loading state. The as cast returns null if ChangeGameState gives back any other kind
             // of state.
-            GameStateFightLoading loading = (GameManager.Instance.ChangeGameState(Protocol.GAME_STATE.FightLoading, true)) as GameStateFightLoading;
+            GameStateFightLoading loading = GameManager.Instance.ChangeGameState(GAME_STATE.FightLoading, true) as GameStateFightLoading;
             // When the cast gives null, the restart message is dropped without being logged.
             if (loading != null)
             {
@@ -384,7 +384,7 @@ namespace AutoGen
             // A protobuf message field that was never set parses as null. The fallback makes sure
             // listeners always receive a detail object, possibly empty, together with the fight
             // logic ID.
-            EventLib.Broadcast(UserManagerEvent.CacheFightRecord, new object[] { this.m_kMessage.FightRecordInfo.FightLogicID, this.m_kMessage.FightRecordInfo.DetailedData ?? new ST_FIGHT_RECORD_DETAILED_DATA() });
+            EventLib.Broadcast(UserManagerEvent.CacheFightRecord, this.m_kMessage.FightRecordInfo.FightLogicID, this.m_kMessage.FightRecordInfo.DetailedData ?? new ST_FIGHT_RECORD_DETAILED_DATA());
         }
 
         public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
@@ -570,13 +570,12 @@ namespace AutoGen
 
         private void run(ASession kSession)
         {
-            FightRoleItem item;
             // The setting is always saved to the user asset, even outside a fight.
             SettingHelper.ExcuteAutoLineUp(UserManager.Instance.m_kUserAsset, this.m_kMessage.IsChoose);
             // The live fight copy is updated only when all three conditions hold: the user is in a
             // fight (a logic ID above zero), a fight instance exists, and the local role has an
             // entry in that instance.
-            if (((UserManager.Instance.m_kUserAsset.m_iFightLogicID > 0L) && (FightManager.Instance.m_kFightInstance != null)) && FightManager.Instance.m_kFightInstance.m_kRoleItemDict.TryGetValue(UserManager.Instance.RoleLogicID, out item))
+            if (UserManager.Instance.m_kUserAsset.m_iFightLogicID > 0L && FightManager.Instance.m_kFightInstance != null && FightManager.Instance.m_kFightInstance.m_kRoleItemDict.TryGetValue(UserManager.Instance.RoleLogicID, out FightRoleItem item))
             {
                 // Without this line the running fight would keep the old auto-lineup value until
                 // its role data is rebuilt.
@@ -633,7 +632,7 @@ namespace AutoGen
         {
             // The role list is passed as it was parsed. An empty list still fires the event, so
             // the UI can show an empty ranking.
-            EventLib.Broadcast(UIMainRankList_Event.RltScoreRaceRank, new object[] { this.m_kMessage.RoleInfoList });
+            EventLib.Broadcast(UIMainRankList_Event.RltScoreRaceRank, this.m_kMessage.RoleInfoList);
         }
 
         public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
@@ -658,7 +657,7 @@ namespace AutoGen
         private void run(ASession kSession)
         {
             // Win streak ranking, passed to the UI the same way as the score ranking.
-            EventLib.Broadcast(UIMainRankList_Event.RltWinningStreakRank, new object[] { this.m_kMessage.RoleInfoList });
+            EventLib.Broadcast(UIMainRankList_Event.RltWinningStreakRank, this.m_kMessage.RoleInfoList);
         }
 
         public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
@@ -683,7 +682,7 @@ namespace AutoGen
         private void run(ASession kSession)
         {
             // First-win ranking, passed to the UI the same way as the score ranking.
-            EventLib.Broadcast(UIMainRankList_Event.RltWinFirstRank, new object[] { this.m_kMessage.RoleInfoList });
+            EventLib.Broadcast(UIMainRankList_Event.RltWinFirstRank, this.m_kMessage.RoleInfoList);
         }
 
         public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
@@ -783,7 +782,7 @@ namespace AutoGen
         {
             NetManager.Instance.m_iGameSessionID = this.m_kMessage.SessionID;
             LogTipsManager.Instance.AddTipsContent(CLIENT_TIP.LoginSuccess);
-            EventLib.Broadcast(GameManager_Event.GameServer2Client_RltLogin, new object[] { this.m_kMessage });
+            EventLib.Broadcast(GameManager_Event.GameServer2Client_RltLogin, this.m_kMessage);
         }
 
         public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)

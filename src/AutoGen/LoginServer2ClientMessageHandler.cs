@@ -58,7 +58,7 @@ namespace AutoGen
 
         private void run(ASession kSession)
         {
-            EventLib.Broadcast(GameManager_Event.LoginServer2Client_RltLogin, new object[] { this.m_kMessage });
+            EventLib.Broadcast(GameManager_Event.LoginServer2Client_RltLogin, this.m_kMessage);
         }
 
         public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
@@ -82,7 +82,7 @@ namespace AutoGen
 
         private void run(ASession kSession)
         {
-            EventLib.Broadcast(GameManager_Event.LoginServer2Client_RltRegister, new object[] { this.m_kMessage });
+            EventLib.Broadcast(GameManager_Event.LoginServer2Client_RltRegister, this.m_kMessage);
         }
 
         public override void OnReceive(ASession kSession, byte[] messageBytes, int offset, int count)
