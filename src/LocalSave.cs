@@ -51,7 +51,7 @@ public class LocalSave
 
     void _createThread()
     {
-        new Thread(new ThreadStart(_threadSaveRun)).Start();
+        new Thread(_threadSaveRun).Start();
     }
 
     public void DoThreadSave()

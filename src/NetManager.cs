@@ -1,4 +1,3 @@
-using System;
 using System.Net;
 using System.Xml;
 using Protocol;
@@ -91,10 +90,10 @@ public class NetManager
         IPEndPoint kEndPoint = Common.NetworkHelper.ToIPEndPoint(kIP, 2001);
         NetworkACLoginGateway = new Common.Network();
         NetworkACLoginGateway.AutoConnect(Common.AppType.AT_Client, Common.AppType.AT_LoginGateway, Common.NetworkProtocol.TCP, kEndPoint,
-            new Action<Common.Session, Common.AppType, Common.AppType, short, byte[], int, int>(StaticLoginServer2ClientMessageHandler.Instance.OnReceive),
-            new Action<Common.Session>(OnConnectLoginGateway),
-            new Action<Common.Session>(OnCloseLoginGateway),
-            new Action(OnErrorLoginGateway),
+            StaticLoginServer2ClientMessageHandler.Instance.OnReceive,
+            OnConnectLoginGateway,
+            OnCloseLoginGateway,
+            OnErrorLoginGateway,
             false);
     }
 
@@ -142,10 +141,10 @@ public class NetManager
         IPEndPoint kEndPoint = Common.NetworkHelper.ToIPEndPoint(kIP, iPort);
         NetworkACGameGateway = new Common.Network();
         NetworkACGameGateway.AutoConnect(Common.AppType.AT_Client, Common.AppType.AT_GameGateway, Common.NetworkProtocol.TCP, kEndPoint,
-            new Action<Common.Session, Common.AppType, Common.AppType, short, byte[], int, int>(StaticGameServer2ClientMessageHandler.Instance.OnReceive),
-            new Action<Common.Session>(OnConnectGameGateway),
-            new Action<Common.Session>(OnCloseGameGateway),
-            new Action(OnErrorGameGateway),
+            StaticGameServer2ClientMessageHandler.Instance.OnReceive,
+            OnConnectGameGateway,
+            OnCloseGameGateway,
+            OnErrorGameGateway,
             false);
         // This is recorded when the connection starts, so the first delay measurement has a base
         // even before any heartbeat is sent.
@@ -186,10 +185,10 @@ public class NetManager
         IPEndPoint kEndPoint = Common.NetworkHelper.ToIPEndPoint(m_kGameGatewayIP, m_iGameGatewayPort);
         NetworkACGameGateway = new Common.Network();
         NetworkACGameGateway.AutoConnect(Common.AppType.AT_Client, Common.AppType.AT_GameGateway, Common.NetworkProtocol.TCP, kEndPoint,
-            new Action<Common.Session, Common.AppType, Common.AppType, short, byte[], int, int>(StaticGameServer2ClientMessageHandler.Instance.OnReceive),
-            new Action<Common.Session>(OnReConnectGameGateway),
-            new Action<Common.Session>(OnCloseGameGateway),
-            new Action(OnErrorGameGateway),
+            StaticGameServer2ClientMessageHandler.Instance.OnReceive,
+            OnReConnectGameGateway,
+            OnCloseGameGateway,
+            OnErrorGameGateway,
             false);
         m_iReqHeartBeatTime = Common.TimerManager.Instance.Tick;
     }
