@@ -4,7 +4,7 @@ using UnityEngine.Events;
 
 public class GameStateFightAcount : GameStateBase
 {
-    UIFightAccountLogo kUIFightAccountLogo;
+    UIFightAccountLogo m_kUIFightAccountLogo;
 
     public GameStateFightAcount()
     {
@@ -14,10 +14,10 @@ public class GameStateFightAcount : GameStateBase
 
     public override void Start()
     {
-        kUIFightAccountLogo = UIManager.Instance.CreateUI<UIFightAccountLogo>(UI_LAYOUT.Tip);
+        m_kUIFightAccountLogo = UIManager.Instance.CreateUI<UIFightAccountLogo>(UI_LAYOUT.Tip);
         // The results UI appears only after the logo completes and the achievement check calls
         // back.
-        kUIFightAccountLogo.m_kOnComplete.AddListener(OnActionCallBack_FightResult);
+        m_kUIFightAccountLogo.m_kOnComplete.AddListener(OnActionCallBack_FightResult);
     }
 
     private void OnActionCallBack_FightResult()
@@ -46,6 +46,6 @@ public class GameStateFightAcount : GameStateBase
         FightManager.Instance.End();
         // RemoveAllListeners clears every listener on m_kOnComplete, not only the one added in
         // Start.
-        kUIFightAccountLogo.m_kOnComplete.RemoveAllListeners();
+        m_kUIFightAccountLogo.m_kOnComplete.RemoveAllListeners();
     }
 }

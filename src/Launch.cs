@@ -25,12 +25,12 @@ public class Launch
         //注册ILRuntime类型
         ILRuntimeRegisterDelegate();
         //遍历游戏物体，名字为App，找到后设置成不可销毁
-        GameObject Iapp = GameObject.Find("App");
-        if (Iapp != null)
+        GameObject kApp = GameObject.Find("App");
+        if (kApp != null)
         {
-            GameObject.DontDestroyOnLoad(Iapp);
-            Iapp.AddComponent<GameManager>();
-            GameObject.DontDestroyOnLoad(Iapp);
+            GameObject.DontDestroyOnLoad(kApp);
+            kApp.AddComponent<GameManager>();
+            GameObject.DontDestroyOnLoad(kApp);
         }
         //启动TDGA
         TDGAManager.Instance.Start();

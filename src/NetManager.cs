@@ -23,7 +23,7 @@ public class NetManager
     public long m_iGameSessionID;
     public long m_iLoginSessionID;
     private long m_iRoleID;
-    private float m_iHearBeartCutDownTime = 0f;
+    private float m_fHeartBeatCountDownTime = 0f;
     public long m_iReqHeartBeatTime = 0L;
     private long m_iNetWorkDelay = 0L;
 
@@ -86,7 +86,7 @@ public class NetManager
         string kPublishIP = kNode.Attributes["PublishIP"].Value;
         string kIP = kDevelopIP;
         // The countdown starts full, so the first heartbeat goes out one interval after startup.
-        m_iHearBeartCutDownTime = HeartBeatInterval;
+        m_fHeartBeatCountDownTime = HeartBeatInterval;
         IPEndPoint kEndPoint = Common.NetworkHelper.ToIPEndPoint(kIP, 2001);
         NetworkACLoginGateway = new Common.Network();
         NetworkACLoginGateway.AutoConnect(Common.AppType.AT_Client, Common.AppType.AT_LoginGateway, Common.NetworkProtocol.TCP, kEndPoint,
@@ -208,7 +208,7 @@ public class NetManager
         Common.EventLib.Broadcast("ReConnectingGameGateway");
         UserManager.Instance.m_kUserAsset.m_iLastHeartRltBeatTime = Common.TimerManager.Instance.Tick;
         UserManager.Instance.m_bNeedReConnect = false;
-        UserManager.Instance.m_bReConnectCount = 0;
+        UserManager.Instance.m_iReConnectCount = 0;
         LogTipsManager.Instance.Debug("重连成功");
     }
 
@@ -218,11 +218,11 @@ public class NetManager
     /// </summary>
     private void trySendHeartBeat(float unscaledDeltaTime)
     {
-        m_iHearBeartCutDownTime -= unscaledDeltaTime;
-        if (m_iHearBeartCutDownTime > 0f)
+        m_fHeartBeatCountDownTime -= unscaledDeltaTime;
+        if (m_fHeartBeatCountDownTime > 0f)
             return;
 
-        m_iHearBeartCutDownTime = HeartBeatInterval;
+        m_fHeartBeatCountDownTime = HeartBeatInterval;
         if (NetworkACLoginGateway != null)
         {
             AutoGen.Client2LoginServer_ReqHeartBeat_Sender kLoginSender = new AutoGen.Client2LoginServer_ReqHeartBeat_Sender();

@@ -61,16 +61,16 @@ public class UIMainRankList : UIBase
         m_kToggle_RankScoreList = m_kRcScript.Get("Toggle_RankScoreList");
         m_kToggle_ChampionList = m_kRcScript.Get("Toggle_ChampionList");
         m_kToggle_WinningList = m_kRcScript.Get("Toggle_WinningList");
-        m_kToggle_RankScoreList.GetComponent<Toggle>().onValueChanged.AddListener((bool bison) => {
-            Refresh(bison, 1);
+        m_kToggle_RankScoreList.GetComponent<Toggle>().onValueChanged.AddListener((bool bIsOn) => {
+            Refresh(bIsOn, 1);
         });
-        m_kToggle_ChampionList.GetComponent<Toggle>().onValueChanged.AddListener((bool bison) =>
+        m_kToggle_ChampionList.GetComponent<Toggle>().onValueChanged.AddListener((bool bIsOn) =>
         {
-            Refresh(bison, 2);
+            Refresh(bIsOn, 2);
         });
-        m_kToggle_WinningList.GetComponent<Toggle>().onValueChanged.AddListener((bool bison) =>
+        m_kToggle_WinningList.GetComponent<Toggle>().onValueChanged.AddListener((bool bIsOn) =>
         {
-            Refresh(bison, 3);
+            Refresh(bIsOn, 3);
         });
         // Switching the toggle on fires onValueChanged, which runs Refresh(true, 1) and sets the
         // type. If it is already on, no event fires, so the type is set here directly.
@@ -146,10 +146,10 @@ public class UIMainRankList : UIBase
         m_kRcScript.Get("Spine_Charator").SetActive(true);
         m_kRcScript.Get("ViewContent").SetActive(true);
     }
-    private void onEventWinFirstRankCallback(RepeatedField<DB_ROLE_INFO> kScoreRaceRankList)
+    private void onEventWinFirstRankCallback(RepeatedField<DB_ROLE_INFO> kWinFirstRankList)
     {
-        Debug.Log($"夺冠排行榜 {kScoreRaceRankList.Count}");
-        m_kWinFirstRankList = new List<DB_ROLE_INFO>(kScoreRaceRankList);
+        Debug.Log($"夺冠排行榜 {kWinFirstRankList.Count}");
+        m_kWinFirstRankList = new List<DB_ROLE_INFO>(kWinFirstRankList);
         m_kWinFirstRankList.Sort((a, b) => b.DetailedData.CareerInfo.ScoreRaceWinFirstCount.CompareTo(a.DetailedData.CareerInfo.ScoreRaceWinFirstCount));
         if (m_iRankType != 2)
             return;
@@ -157,10 +157,10 @@ public class UIMainRankList : UIBase
         m_kRcScript.Get("Spine_Charator").SetActive(true);
         m_kRcScript.Get("ViewContent").SetActive(true);
     }
-    private void onEventWinningStreakRankCallback(RepeatedField<DB_ROLE_INFO> kScoreRaceRankList)
+    private void onEventWinningStreakRankCallback(RepeatedField<DB_ROLE_INFO> kWinningStreakRankList)
     {
-        Debug.Log($"连胜排行榜 {kScoreRaceRankList.Count}");
-        m_kWinningStreakRankList = new List<DB_ROLE_INFO>(kScoreRaceRankList);
+        Debug.Log($"连胜排行榜 {kWinningStreakRankList.Count}");
+        m_kWinningStreakRankList = new List<DB_ROLE_INFO>(kWinningStreakRankList);
         m_kWinningStreakRankList.Sort((a, b) => b.DetailedData.CareerInfo.ScoreRaceWinStreakMaxCount.CompareTo(a.DetailedData.CareerInfo.ScoreRaceWinStreakMaxCount));
         if (m_iRankType != 3)
             return;

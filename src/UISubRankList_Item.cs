@@ -28,7 +28,7 @@ public class UISubRankList_Item : UISubBase
     /// This holds the last broadcast selection, so a reused row can decide whether it is
     /// highlighted when it is rebound.
     /// </summary>
-    private int iSelectRank;
+    private int m_iSelectRank;
     public override void Start(params object[] p)
     {
         base.Start(p);
@@ -52,8 +52,8 @@ public class UISubRankList_Item : UISubBase
     /// </summary>
     private void onEventRefreshSelectCallback(int iRank)
     {
-        iSelectRank = iRank;
-        m_kImage_Select.SetActive(m_iRank == iSelectRank);
+        m_iSelectRank = iRank;
+        m_kImage_Select.SetActive(m_iRank == m_iSelectRank);
     }
 
     /// <summary>
@@ -109,7 +109,7 @@ public class UISubRankList_Item : UISubBase
         sprite = UIManager.Instance.GetImageSprite(objectFrame.kAssetName, "dynui_playerpic");
         m_kImage_Frame.sprite = sprite;
 
-        m_kImage_Select.SetActive(m_iRank == iSelectRank);
+        m_kImage_Select.SetActive(m_iRank == m_iSelectRank);
     }
     private void AddComponentLinsteners()
     {

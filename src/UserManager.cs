@@ -18,7 +18,7 @@ public class UserManager
     }
     public UserAsset m_kUserAsset;
     public bool m_bNeedReConnect;
-    public int m_bReConnectCount;
+    public int m_iReConnectCount;
     private const int MaxReConnectCount = 10;
     private bool m_bReConnecting;
     public Dictionary<long, ST_FIGHT_RECORD_DETAILED_DATA> m_kFightRecordCacheDic;
@@ -26,7 +26,7 @@ public class UserManager
     public void Start()
     {
         m_bNeedReConnect = false;
-        m_bReConnectCount = 0;
+        m_iReConnectCount = 0;
         m_bReConnecting = false;
         m_kUserAsset = new UserAsset();
         m_kUserAsset.m_iLastHeartRltBeatTime = TimerManager.Instance.Tick;
@@ -112,13 +112,13 @@ public class UserManager
                 {
                     // The counter rises before each attempt, so with a limit of 10 there are 11
                     // reconnect calls (counts 0 to 10) before the state changes to login.
-                    if (m_bReConnectCount > MaxReConnectCount)
+                    if (m_iReConnectCount > MaxReConnectCount)
                     {
                         GameManager.Instance.ChangeGameState(GAME_STATE.Login, true);
                     }
                     else
                     {
-                        m_bReConnectCount++;
+                        m_iReConnectCount++;
                         NetManager.Instance.ReConnectGameGateway();
                     }
                 }

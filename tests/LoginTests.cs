@@ -73,7 +73,7 @@ public class LoginTests
         long iOldSession = NetManager.Instance.m_iGameSessionID;
         UserManager.Instance.m_bNeedReConnect = true;
         Assert.True(Pump.Until(() => !UserManager.Instance.m_bNeedReConnect && NetManager.Instance.m_iGameSessionID != iOldSession));
-        Assert.Equal(0, UserManager.Instance.m_bReConnectCount);
+        Assert.Equal(0, UserManager.Instance.m_iReConnectCount);
         Assert.Equal(GAME_STATE.Main, GameManager.Instance.CurrentGameState);
     }
 
@@ -95,7 +95,7 @@ public class LoginTests
         GameManager.Instance.ChangeGameState(GAME_STATE.Login, true);
         UserManager.Instance.m_bNeedReConnect = true;
         Pump.For(500);
-        Assert.Equal(0, UserManager.Instance.m_bReConnectCount);
+        Assert.Equal(0, UserManager.Instance.m_iReConnectCount);
         UserManager.Instance.m_bNeedReConnect = false;
     }
 

@@ -73,7 +73,7 @@ namespace Common
             internal set { _appid = value; }
         }
 
-        static long test = 0L;
+        static long _maxSequence = 0L;
         /// <summary>
         /// Layout is (ms since Twepoch) &lt;&lt; 22 | appid &lt;&lt; 10 | sequence. For example, 5
         /// ms, app 3 and sequence 7 give 20971520 + 3072 + 7 = 20974599.
@@ -93,8 +93,8 @@ namespace Common
                         timestamp = TilNextMillis(_lastTimestamp);
                     }
 
-                    if (test < _sequence) {
-                        test = _sequence;
+                    if (_maxSequence < _sequence) {
+                        _maxSequence = _sequence;
                     }
                 }
                 else {

@@ -67,8 +67,8 @@ namespace Common
         /// </summary>
         public static string GetUniqueDateFlag()
         {
-            var tonight = TimerManager.Instance.GetLocalTime;
-            return $"{tonight.Year}|{tonight.Month}|{tonight.Day}";
+            var now = TimerManager.Instance.GetLocalTime;
+            return $"{now.Year}|{now.Month}|{now.Day}";
         }
 
         /// <summary>
@@ -157,9 +157,9 @@ namespace Common
             Random rd = new Random();
             List<T> result = new List<T>();
 
-            foreach (var VARIABLE in kList)
+            foreach (var kItem in kList)
             {
-                result.Insert(rd.Next(result.Count + 1), VARIABLE);
+                result.Insert(rd.Next(result.Count + 1), kItem);
             }
 
             return result;

@@ -102,16 +102,16 @@ namespace Common
 
         public static IPEndPoint ParserExternalIPEndPoint(XmlDocument kXmlDoc, string kServerName)
         {
-            XmlNodeList mLobbyNodes = kXmlDoc.SelectNodes("/Root/" + kServerName);
+            XmlNodeList kServerNodes = kXmlDoc.SelectNodes("/Root/" + kServerName);
             // The node must appear exactly once under Root; zero or duplicate entries return null.
-            if (1 != mLobbyNodes.Count)
+            if (1 != kServerNodes.Count)
             {
                 LoggerLib.Error("xml file node : " + kServerName + " error!");
                 return null;
             }
 
-            XmlNode php_node = mLobbyNodes[0];
-            if (null == php_node)
+            XmlNode kServerNode = kServerNodes[0];
+            if (null == kServerNode)
             {
                 LoggerLib.Error("Logic Error!");
                 return null;
@@ -119,8 +119,8 @@ namespace Common
 
             // A missing attribute throws NullReferenceException; a bad port throws
             // FormatException.
-            string externalIP = php_node.Attributes["ExternalIP"].Value;
-            int port = int.Parse(php_node.Attributes["Port"].Value);
+            string externalIP = kServerNode.Attributes["ExternalIP"].Value;
+            int port = int.Parse(kServerNode.Attributes["Port"].Value);
 
             return NetworkHelper.ToIPEndPoint(externalIP, port);
         }
@@ -130,22 +130,22 @@ namespace Common
         /// </summary>
         public static IPEndPoint ParserInteriorIPEndPoint(XmlDocument kXmlDoc, string kServerName)
         {
-            XmlNodeList mLobbyNodes = kXmlDoc.SelectNodes("/Root/" + kServerName);
-            if (1 != mLobbyNodes.Count)
+            XmlNodeList kServerNodes = kXmlDoc.SelectNodes("/Root/" + kServerName);
+            if (1 != kServerNodes.Count)
             {
                 LoggerLib.Error("xml file node : " + kServerName + " error!");
                 return null;
             }
 
-            XmlNode php_node = mLobbyNodes[0];
-            if (null == php_node)
+            XmlNode kServerNode = kServerNodes[0];
+            if (null == kServerNode)
             {
                 LoggerLib.Error("Logic Error!");
                 return null;
             }
 
-            string interiorIP = php_node.Attributes["InteriorIP"].Value;
-            int port = int.Parse(php_node.Attributes["Port"].Value);
+            string interiorIP = kServerNode.Attributes["InteriorIP"].Value;
+            int port = int.Parse(kServerNode.Attributes["Port"].Value);
 
             return NetworkHelper.ToIPEndPoint(interiorIP, port);
         }
