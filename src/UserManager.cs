@@ -73,7 +73,7 @@ public class UserManager
         {
             // Zero is NotReachable and the field's default, so this branch only records the
             // current state and flags no change.
-            if (m_kNetWorkSignal == 0)
+            if (m_kNetWorkSignal == NetworkReachability.NotReachable)
             {
                 m_bNeedReConnect = false;
                 m_kNetWorkSignal = UtilsLib.GetNetWorkSignal();
@@ -83,7 +83,7 @@ public class UserManager
                 if (m_kNetWorkSignal != UtilsLib.GetNetWorkSignal()) //监听网络变化
                 {
                     m_bNeedReConnect = true;
-                    LogTipsManager.Instance.Debug($"网络波动 重连中....");
+                    LogTipsManager.Instance.Debug("网络波动 重连中....");
                     m_kNetWorkSignal = UtilsLib.GetNetWorkSignal();
                 }
             }
@@ -93,7 +93,7 @@ public class UserManager
             {
                 // Reached when the last reply is more than two heartbeat intervals older than the
                 // last request.
-                LogTipsManager.Instance.Debug($"未收到心跳 重连中....");
+                LogTipsManager.Instance.Debug("未收到心跳 重连中....");
                 m_bNeedReConnect = true;
             }
             

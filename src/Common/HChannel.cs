@@ -15,7 +15,7 @@ namespace Common
         /// Each receive chunk holds 32767 bytes, and one read never goes past the end of the
         /// current chunk.
         /// </summary>
-        private readonly Circularbuffer recvBuffer = new Circularbuffer(32767);
+        private readonly Circularbuffer recvBuffer = new Circularbuffer(BaseDefine.MAX_MSG_LENGTH);
         private readonly Circularbuffer sendBuffer = new Circularbuffer();
         public override bool IsConnected()
         {
@@ -101,7 +101,7 @@ namespace Common
 
             // A single buffer must be smaller than 32767 bytes. Anything larger is logged and
             // dropped.
-            if (32767 <= buffer.Length)
+            if (BaseDefine.MAX_MSG_LENGTH <= buffer.Length)
             {
                 LoggerLib.Error($"Send message size is too big ... buffer.Length: {buffer.Length}");
                 return;

@@ -157,7 +157,7 @@ namespace Common
                     default:
 					    throw new ArgumentOutOfRangeException();
 			    }
-                Task kConnectTask = ConnectAsync(ipEndPoint);
+                _ = ConnectAsync(ipEndPoint);
             }
             catch (Exception e)
             {
@@ -207,7 +207,7 @@ namespace Common
                     default:
                         throw new ArgumentOutOfRangeException();
                 }
-                Task kConnectTask = ConnectAsync(ipEndPoint);
+                _ = ConnectAsync(ipEndPoint);
             }
             catch (Exception e)
             {
@@ -434,7 +434,7 @@ namespace Common
                 }
                 kTempSession.Disconnect();
             }
-            Task kConnectTask = ConnectAsync(Common.NetworkHelper.ToIPEndPoint(m_kAutoConnector.IP));
+            _ = ConnectAsync(Common.NetworkHelper.ToIPEndPoint(m_kAutoConnector.IP));
         }
 
         public void ResetOnConnectAndCloseFunction( Action<Session> OnConnect, Action<Session> OnClose )
