@@ -46,7 +46,7 @@ public class GameManager : MonoBehaviour
     /// <summary>
     /// 计算时间间隔
     /// </summary>
-    private float m_iUnScaledDeltaTime;
+    private float m_fUnScaledDeltaTime;
 
 
     public static GameManager Instance { get; private set; }
@@ -84,10 +84,10 @@ public class GameManager : MonoBehaviour
         {
             // Milliseconds, unscaled so Time.timeScale does not slow the state machine; a 0.016 s
             // frame gives 16.
-            m_iUnScaledDeltaTime = Time.unscaledDeltaTime * 1000;
+            m_fUnScaledDeltaTime = Time.unscaledDeltaTime * 1000;
 
 
-            m_kGameState.Update(m_iUnScaledDeltaTime);
+            m_kGameState.Update(m_fUnScaledDeltaTime);
 
         }
         else

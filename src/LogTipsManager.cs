@@ -7,9 +7,9 @@ public class LogTipsManager
     private static LogTipsManager _instance;
     List<string> m_kContentList;
     GameObject m_kRoot = null;
-    float m_kCheckFloatWordStartTime = 0;
+    float m_fCheckFloatWordStartTime = 0;
     UISubTips_Log m_kCurrentTipLog;
-    const float m_kFloatWordInterval = 1000;
+    const float m_fFloatWordInterval = 1000;
     public static LogTipsManager Instance
     {
         get
@@ -52,13 +52,13 @@ public class LogTipsManager
 
     public void Update(float dt)
     {
-        if (m_kCheckFloatWordStartTime > 0)
+        if (m_fCheckFloatWordStartTime > 0)
         {
-            m_kCheckFloatWordStartTime -= dt;
+            m_fCheckFloatWordStartTime -= dt;
         }
         if (m_kContentList.Count > 0)
         {
-            if (m_kCheckFloatWordStartTime <= 0)
+            if (m_fCheckFloatWordStartTime <= 0)
             {
                 if (m_kCurrentTipLog !=  null  && !m_kCurrentTipLog.m_bDestory)
                 {
@@ -66,7 +66,7 @@ public class LogTipsManager
                 }
                 m_kCurrentTipLog = UIManager.Instance.CreateUI<UISubTips_Log>(UI_LAYOUT.Top,m_kRoot  , m_kContentList[0]);
                 m_kContentList.RemoveAt(0);
-                m_kCheckFloatWordStartTime = m_kFloatWordInterval;
+                m_fCheckFloatWordStartTime = m_fFloatWordInterval;
             }      
         }   
     }

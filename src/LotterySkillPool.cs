@@ -70,7 +70,7 @@ public static class LotterySkillPool
         //检测当前货币是否足够
         if (kObject.kCostAsset != null)
         {
-            float fRate = iCount >= 5 ? m_iRabate : 1;
+            float fRate = iCount >= 5 ? m_fRabate : 1;
             if (iCount == 1)
             {
                 if (kObject.kDiscountRatio != null && kObject.kDiscountRatio.Count > 0)
@@ -125,7 +125,7 @@ public static class LotterySkillPool
         //扣除消耗的货币
         if (kObject.kCostAsset != null)
         {
-            float fRate = iCount >= 5 ? m_iRabate : 1;
+            float fRate = iCount >= 5 ? m_fRabate : 1;
             if (iCount == 1)
             {
                 if (kObject.kDiscountRatio != null && kObject.kDiscountRatio.Count > 0)
@@ -273,5 +273,5 @@ public static class LotterySkillPool
         }
         return SkillItemsHelper.ExcuteLotteryDrawSkillItem(kUserAsset, iSkillId);
     }
-    public static float  m_iRabate = 0.95f;
+    public static float  m_fRabate = 0.95f;
 }

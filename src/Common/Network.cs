@@ -90,7 +90,7 @@ namespace Common
             return kSession;
         }
 
-        private long m_uiStartTime = 0;
+        private long m_iStartTime = 0;
 
         public static bool ValidateIPv4(string ipString)
         {
@@ -371,18 +371,18 @@ namespace Common
         private void checkConnectedSession()
         {
             Int64 lCurTime = TimerManager.Instance.Tick;
-            if (lCurTime < m_uiStartTime)
+            if (lCurTime < m_iStartTime)
             {
                 return;
             }
 
-            Int64 milli = lCurTime - m_uiStartTime;
+            Int64 milli = lCurTime - m_iStartTime;
             if (m_iReconnectTime > milli)
             {
                 return;
             }
 
-            m_uiStartTime = lCurTime;
+            m_iStartTime = lCurTime;
 
             checkAllSessionState();
             checkAutoConnectSessionState();
