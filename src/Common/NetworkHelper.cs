@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Net.Sockets;
 
 namespace Common
 {
@@ -25,8 +26,8 @@ namespace Common
             List<string> ipAddress = new List<string>();
             foreach (IPAddress ip in Dns.GetHostEntry(Dns.GetHostName()).AddressList)
             {
-                // "InterNetwork" is the IPv4 family, so IPv6 addresses are skipped.
-                if (ip.AddressFamily.ToString() == "InterNetwork")
+                // InterNetwork is the IPv4 family, so IPv6 addresses are skipped.
+                if (ip.AddressFamily == AddressFamily.InterNetwork)
                 {
                     ipAddress.Add(ip.ToString());
                 }
